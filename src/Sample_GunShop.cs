@@ -1,0 +1,128 @@
+using QuanoDex;
+using UnityEngine;
+
+
+public class Sample_GunShop: MonoBehaviour
+{
+    [System.Serializable]
+    public class ShopItemsDataClass
+    {
+        [SerializeField]
+        int count = 10;
+
+        [SerializeField]
+        private Transform itemParent;
+
+        [SerializeField]
+        private GameObject itemPrefab;
+
+        [HideInInspector]
+        public Sample_ItemInGunShop[] Items;
+
+        private int indexSelected;
+        private int indexPrePreviewSelected;
+        Vector2 rectOffset;
+        private float itemRectSiz;
+        private int activeItems;
+
+        private UnityEngine.Events.UnityAction SetAction;
+        public void Init()
+        {
+
+            Items = new Sample_ItemInGunShop[count];
+            for (int i = 0; i < count; i++)
+            {
+                Items[i] = Instantiate(itemPrefab).GetComponent<Sample_ItemInGunShop>();
+                Items[i].transform.SetParent(itemParent);
+                Items[i].transform.localScale = Vector3.one;
+                Items[i].name += i.ToString();
+                Items[i].gameObject.SetActive(false);
+            }
+        }
+
+        public void Set(DatabaseManager.GunClass gunItem)
+        {
+            SetAction =delegate
+            {
+                Set(gunItem);
+            };
+            
+            if (gunItem.Items.Length == 0)
+            {
+                Close();
+                return;
+            }
+            activeItems = 0;
+            indexSelected = DatabaseManager.Instance.HandGunsProfile.Index;
+            ChangeSelectedItem(indexSelected);
+            for (int i = 0; i < Items.Length; i++)
+            {
+                if(i< gunItem.Items.Length)
+                {
+                    var TheIndex = i;
+                    Items[i].gameObject.SetActive(true);
+                    Items[i].Init(
+                        gunItem.Items[i].UiIcon,
+                        gunItem.Items[i].unlockStars.ToString(),
+                        gunItem.Items[i].bought,
+                        gunItem.Items[i].GetPrice,
+                        delegate
+                        {
+                            if (gunItem.Items[TheIndex].bought)
+                            {
+                                gunItem.Select(TheIndex);
+                                ChangeSelectedItem(TheIndex);
+                            }
+                        },
+                        indexSelected == i,
+                        gunItem.Items[i].unlocked
+                        );
+
+                    activeItems++;
+                }
+                else
+                {
+                    Items[i].gameObject.SetActive(false);
+                }
+            }
+
+            itemRectSiz = Items[0].GetComponent<RectTransform>().sizeDelta.x;
+
+            rectOffset.x = ((activeItems / 2) - indexSelected) * itemRectSiz;
+            itemParent.GetComponent<RectTransform>().anchoredPosition = rectOffset;
+        }
+
+        public void Close()
+        {
+            for (int i = 0; i < Items.Length; i++)
+            {
+                Items[i].gameObject.SetActive(false);
+            }
+        }
+
+        public void ReadyToBuyItem(int index)
+        {
+            indexPrePreviewSelected = indexSelected;
+            indexSelected = index;
+            Items[indexSelected].ReadyToBuy();
+        }
+        public void ChangeSelectedItem(int newIndex)
+        {
+            indexSelected = newIndex;
+            Items[indexSelected].Select();
+        }
+    }
+
+    [SerializeField]
+    private ShopItemsDataClass ShopItemsData;
+
+
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+    }
+
+}

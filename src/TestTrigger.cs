@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TestTrigger : MonoBehaviour
+{
+
+    void OnTriggerEnter(Collider other)
+    {
+        Debug.Log("Enter");
+    }
+}
