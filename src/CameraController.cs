@@ -234,7 +234,7 @@ public class CameraController : MonoBehaviour
                 }
             }
 
-        if (cloasetBomb && cloasetEnemy.enemyType != HealthController.EnemyType.Normal && Vector3.Distance(cloasetEnemy.tr.position, cloasetBomb.tr.position) < cloasetBomb.explosionRadius)
+        if (cloasetBomb && cloasetEnemy.enemyType != HealthController.EnemyType.BaseEnemy && Vector3.Distance(cloasetEnemy.tr.position, cloasetBomb.tr.position) < cloasetBomb.explosionRadius)
         {
             cloasetEnemy = cloasetBomb;
         }

@@ -2400,12 +2400,12 @@ public class DatabaseManager : MonoBehaviour
 
         public void SaveWave(int record)
         {
-            PlayerPrefs.SetInt(KEYWave + currentChapterIndex, record);
+            PlayerPrefs.SetInt(KEYWave + currentChapterIndex, WaveRecords[currentChapterIndex] = Mathf.Max(record, WaveRecords[currentChapterIndex]));
         }
 
         public void SaveZomvieWave(int record)
         {
-            PlayerPrefs.SetInt(KEYZombie + currentChapterIndex, record);
+            PlayerPrefs.SetInt(KEYZombie + currentChapterIndex, ZombieRecords[currentChapterIndex] = Mathf.Max(record, ZombieRecords[currentChapterIndex]));
         }
 
         public void Load()

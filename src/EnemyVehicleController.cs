@@ -324,7 +324,7 @@ public class EnemyVehicleController : MonoBehaviour
     Vector3 offset = Vector3.zero;
     if (mode == Mode.Helicopter)
     {
-      offset = playerManager.PlayerStateCurrent == PlayerManager.PlayerState.Freemode ? Vector3.down : Vector3.zero;
+      offset = playerManager.PlayerStateCurrent == PlayerManager.PlayerState.OutCover ? Vector3.down : Vector3.zero;
     }
 
     Quaternion targetRot = Quaternion.LookRotation((GetPlayerTargetPoint - firePoint.position) + offset, Vector3.up);
@@ -406,7 +406,7 @@ public class EnemyVehicleController : MonoBehaviour
 
     if (!ShootSomthing || Vector3.Distance(hit.point, firePoint.position) > Vector3.Distance(GetPlayerTargetPoint, firePoint.position))
     {
-      float BasicShotPlayerAccuracy = playerManager.PlayerStateCurrent == PlayerManager.PlayerState.Freemode ? ShotAccuracy / 2f : ShotAccuracy;
+      float BasicShotPlayerAccuracy = playerManager.PlayerStateCurrent == PlayerManager.PlayerState.OutCover ? ShotAccuracy / 2f : ShotAccuracy;
       if (angleToPlayer < 3)
       {
         ShootTargetDead = true;

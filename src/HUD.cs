@@ -298,7 +298,7 @@ public class HUD : MonoBehaviour
     public void ShowTitle()
     {
         levelTitle.gameObject.SetActive(false);
-        if (GameManager.instance.gameMod == GameManager.GameMod.Campaign)
+        if (GameManager.instance.gameMod == GameManager.GameMod.Mission)
         {
             levelTitle.text = DatabaseManager.Instance.Chapters.CurrentLevel.GetLevelName;
             levelTitle.gameObject.SetActive(true);
@@ -463,7 +463,7 @@ public class HUD : MonoBehaviour
 
     public void ChangeSpriteChangeGuns()
     {
-        if (PlayerManager.Instance.currentGun.type == GunController.Type.Pistol)
+        if (PlayerManager.Instance.currentGun.type == GunController.Type.HandGun)
         {
             gunIcon.sprite = MachingunSprite;
         }
@@ -927,7 +927,7 @@ public class HUD : MonoBehaviour
 
         public void Show()
         {
-            if (GameManager.instance.gameMod == GameManager.GameMod.Campaign)
+            if (GameManager.instance.gameMod == GameManager.GameMod.Mission)
             {
                 UIHelper.Instance.titleGamemodeMission.SetText(missionHeader, false);
             }

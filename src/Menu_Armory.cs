@@ -281,7 +281,7 @@ public class Menu_Armory : MonoBehaviourUI
     {
         sliderPower.value = databaseManager.CharactersProfile.GetCharPowerForUI(currentCharacter) / 3f;
         sliderSpeed.value = databaseManager.CharactersProfile.GetCharSpeedForUI(currentCharacter) / 2f;
-        TxtCharacterName.text = databaseManager.settings.language == Settings.Language.ENGLISH ? databaseManager.CharactersProfile.characterItems[currentCharacter].name : databaseManager.CharactersProfile.characterItems[currentCharacter].persianName;
+        TxtCharacterName.text = databaseManager.settings.language == DatabaseManager.Settings.Language.English ? databaseManager.CharactersProfile.characterItems[currentCharacter].name : databaseManager.CharactersProfile.characterItems[currentCharacter].persianName;
     }
 
     void ShowActivePerks()

@@ -153,7 +153,7 @@ public class PlayerManager : MonoBehaviour
         nextPlayerState = previousPlayerState = PlayerStateCurrent = PlayerState.InCover;
         SetCover(true);
         //Health
-        if (GameManager.instance.gameMod == GameManager.GameMod.Cartoon) health.Reset();
+        if (GameManager.instance.gameMod == GameManager.GameMod.Mission) health.Reset();
         else if (GameManager.instance.gameMod == GameManager.GameMod.EndLess && LevelManager.Instance.WaveIndex == 0) health.Reset();
         else if (GameManager.instance.gameMod == GameManager.GameMod.Zombie && LevelManager.Instance.WaveIndex == 0) health.Reset();
         //clear
@@ -291,7 +291,7 @@ public class PlayerManager : MonoBehaviour
         {
             if (!audioSFXSource.isPlaying)
             {
-                if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Laguage.ENGLISH)
+                if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
                     audioSFXSource.PlayOneShot(audioSfxOutOfAmmo);
                 else
                     audioSFXSource.PlayOneShot(audioSfxOutOfAmmoPersian);
@@ -378,7 +378,7 @@ public class PlayerManager : MonoBehaviour
     {
         if (LevelManager.Instance && LevelManager.Instance.waveZombie.Length == 0)
         {
-            if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Laguage.ENGLISH)
+            if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
                 audioSFXSource.PlayOneShot(audioSfxGrenadeDrop);
             else
                 audioSFXSource.PlayOneShot(audioSfxGrenadeDropPersian);
@@ -424,7 +424,7 @@ public class PlayerManager : MonoBehaviour
         controller.CoverCurrentType(1);
         if (DelayusePowerup != null) StopCoroutine(DelayusePowerup);
         DelayusePowerup = StartCoroutine(DelayUsePowerUp(2));
-        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Laguage.ENGLISH)
+        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
             audioSFXSource.PlayOneShot(audioSfxHealth);
         else
             audioSFXSource.PlayOneShot(audioSfxHealthPersian);
@@ -442,7 +442,7 @@ public class PlayerManager : MonoBehaviour
         if (DelayusePowerup != null) StopCoroutine(DelayusePowerup);
         DelayusePowerup = StartCoroutine(DelayUsePowerUp(2));
         DatabaseManager.Instance.powerUp.Use(DatabaseManager.PowerUp.typePowerUp.Artillary);
-        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Laguage.ENGLISH)
+        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
             audioSFXSource.PlayOneShot(audioSfxArtillary[Random.RandomRange(0, audioSfxArtillary.Length)]);
         else
             audioSFXSource.PlayOneShot(audioSfxArtillaryPersian[Random.RandomRange(0, audioSfxArtillaryPersian.Length)]);
@@ -530,7 +530,7 @@ public class PlayerManager : MonoBehaviour
 
         hud.Win();
 
-        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Laguage.ENGLISH)
+        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
             audioSFXSource.PlayOneShot(audioSfxMissionCompleated[Random.RandomRange(0, audioSfxMissionCompleated.Length)]);
         else
             audioSFXSource.PlayOneShot(audioSfxMissionCompleatedPersion[Random.RandomRange(0, audioSfxMissionCompleatedPersion.Length)]);
@@ -587,7 +587,7 @@ public class PlayerManager : MonoBehaviour
 
     public void HeadshotSFX()
     {
-        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Laguage.ENGLISH)
+        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
             audioSFXSource.PlayOneShot(audioSfxHeadshot);
         else
             audioSFXSource.PlayOneShot(audioSfxHeadshotPersian);

@@ -95,7 +95,7 @@ public class PopUpStatistics : MonoBehaviour
     public void BtnNext()
     {
         //Level Character
-        if (GameManager.instance.gameMod == GameModes.Character)
+        if (GameManager.instance.gameMod == GameManager.GameMod.Mission)
         {
             Hide();
             GameManager.instance.StartNextLevel();
@@ -348,7 +348,7 @@ public class PopUpStatistics : MonoBehaviour
                 }
                 else
                 {
-                    UIHelper.Instance.ShowPopUpEndChapter();
+                    UIHelper.Instance.ShowPopUpEndChapter(() => { });
                     BtnNextLevel.gameObject.SetActive(true);                 
                 }              
             }

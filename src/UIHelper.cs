@@ -190,13 +190,13 @@ public class UIHelper : MonoBehaviour
     public void ShowPopUpAcceptBuyCharacter(string GetPrice)
     {
         GetPrice = "\n  " + GetPrice + " $ ";
-        PopUpController.Show(popUpForAcceptBuyCharacter.GetMessage.Insert(popUpForAcceptBuyCharacter.GetMessage.Length, GetPrice), Menu_Armory.Instance.AcceptCharacterPurchase);
+        PopUpController.Show(popUpForAcceptBuyCharacter.GetMessage.Insert(popUpForAcceptBuyCharacter.GetMessage.Length, GetPrice), Menu_Armory.Instance.AcceptCharacterPurchase, () => { }, icons.coinIcon);
     }
 
     public void ShowPopUpAcceptBuyPerk(string GetPrice)
     {
         GetPrice = "\n  " + GetPrice + " $ ";
-        PopUpController.Show(popUpForAcceptBuyPerks.GetMessage.Insert(popUpForAcceptBuyPerks.GetMessage.Length, GetPrice), Menu_Perk.Instance.AcceptBuy);
+        PopUpController.Show(popUpForAcceptBuyPerks.GetMessage.Insert(popUpForAcceptBuyPerks.GetMessage.Length, GetPrice), Menu_Perk.Instance.AcceptBuy, () => { }, icons.coinIcon);
     }
 
     public void ShowPopUpNoMony()
@@ -236,21 +236,21 @@ public class UIHelper : MonoBehaviour
     public void ShowPopUpGetReward(int reward)
     {
         string message = string.Format(popUpForGetReward.GetMessage, reward);
-        PopUpController.Show(message, () => { });
+        PopUpController.Show(message, icons.Sucsee, () => { });
     }
 
     public void ShowPopUpNetworkProblem(UnityAction action = null)
     {
         if(action == null)
             action = () => { };
-        PopUpController.Show(popUpForNetworkProblem, action, tag: "Check Network");
+        PopUpController.Show(popUpForNetworkProblem, action);
     }
 
     public void ShowPopUpShowPopUpRateUS(UnityAction action = null)
     {
         if (action == null)
             action = () => { };
-        PopUpController.Show(popUpForRateUS, action, () => { }, tag: "Rate US");
+        PopUpController.Show(popUpForRateUS, action, () => { });
     }
 
     public void ShowPopUpEndWave(int IndexWave, int NextWaveEnemyValue, int reward)
@@ -271,7 +271,7 @@ public class UIHelper : MonoBehaviour
 
     public void ShowPopUpPauseGame()
     {
-        PopUpController.Show(popUpForPauseGame.GetMessage, InputManager.instance.BtnPauseBackToMainMenu, InputManager.instance.BtnPauseGame);
+        PopUpController.Show(popUpForPauseGame.GetMessage, InputManager.instance.BtnPauseBackToMainMenu, InputManager.instance.BtnPauseGame, null);
     }
 
     public void ShowPopUpLockPowerUp(int GetNeededStar)

@@ -558,24 +558,24 @@ public class Menu_PowerUp : MonoBehaviourUI {
 
 		AnalyticsManager.Instance.EventOpeningPage ("PowerUp");
 
-		if (DatabaseManager.Instance.powerUp.items[Equipment.FirstAidKit.GetHashCode ()].Repository > 0) {
+		if (DatabaseManager.Instance.powerUp.GetRepasitory (DatabaseManager.PowerUp.typePowerUp.Health) > 0) {
 			TutorialManager.Instance.CheckTutorialSenario ("Menu_Poweup_1");
 		}
 
-		if (DatabaseManager.Instance.powerUp.items[Equipment.FirstAidKit.GetHashCode ()].Repository > 0) {
+		if (DatabaseManager.Instance.powerUp.GetRepasitory (DatabaseManager.PowerUp.typePowerUp.Health) > 0) {
 			TutorialManager.Instance.CheckTutorialSenario ("Menu_Poweup_2");
 		}
 
 		if (DatabaseManager.Instance.CurrencyProfile.StarsScore > 15 &&
-			DatabaseManager.Instance.powerUp.items[Equipment.FirstAidKit.GetHashCode ()].Repository == 0 &&
-			DatabaseManager.Instance.powerUp.items[Equipment.AmmoPack.GetHashCode ()].Repository == 0 &&
-			DatabaseManager.Instance.powerUp.items[Equipment.UltraSparkPlug.GetHashCode ()].Repository == 0) {
+			DatabaseManager.Instance.powerUp.GetRepasitory (DatabaseManager.PowerUp.typePowerUp.Health) == 0 &&
+			DatabaseManager.Instance.powerUp.GetRepasitory (DatabaseManager.PowerUp.typePowerUp.Grenade) == 0 &&
+			DatabaseManager.Instance.powerUp.GetRepasitory (DatabaseManager.PowerUp.typePowerUp.Artillary) == 0) {
 			TutorialManager.Instance.CheckTutorialSenario ("Menu_Poweup_3");
 		}
 	}
 
 	void GoToshop () {
-		UIManager.Instance.OpenShopPage ((int) ShopPage.pageName.Powerup);
+		UIManager.Instance.OpenShopPage ((int) Menu_Shop.ShopType.PowerUp);
 	}
 
 	public void SwitchBackButton (bool backToArmor) {

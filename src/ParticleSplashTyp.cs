@@ -1,0 +1,12 @@
+public enum ParticleSplashTyp
+{
+    Default,
+    Human,
+    Cement,
+    Metal,
+    ExplosionSmall,
+    ExplosionMidum,
+    ExplosionBig,
+    ExplosionGrenade,
+    ExplosionArtillary
+}
