@@ -69,6 +69,8 @@ public static class MainScene
                 return "";
             case "show": return Show();
             case "quit":
+                foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+                    behaviour.GetType().GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
                 PlayerPrefs.Save();
                 return "";
             default: return "unknown command: " + words[0] + "\n";
@@ -116,11 +118,11 @@ public static class MainScene
         return screen.ToString();
     }
 
-    /// <summary>A text of a page shows while its page is shown, one of the HUD while in a level.</summary>
+    /// <summary>A text of a page shows while its page is shown in the menu, one of the HUD while in a level.</summary>
     static bool OnScreen(Text text)
     {
         MonoBehaviourUI page = text.GetComponentInParent<MonoBehaviourUI>();
-        return (!page || page.show || page is Menu_Header) && (!text.GetComponentInParent<HUD>() || UIManager.InGame);
+        return (!page || !UIManager.InGame && (page.show || page is Menu_Header)) && (!text.GetComponentInParent<HUD>() || UIManager.InGame);
     }
 
     static string Path(Transform t) => t.parent ? Path(t.parent) + "/" + t.name : t.name;

@@ -738,7 +738,7 @@ public class DatabaseManager : MonoBehaviour
 
             public string GetName
             {
-                get { return persianName; }
+                get { return DatabaseManager.instance.settings.language == Settings.Language.English ? englishName : persianName; }
             }
 
             public bool Lock => UnlockStar > DatabaseManager.instance.CurrencyProfile.StarsScore;

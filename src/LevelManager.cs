@@ -61,6 +61,7 @@ public class LevelManager : MonoBehaviour
         playerManager.SetFristPlayerPos(firstCover);
         hud.ControllBtnLeftRight(firstCover);
         CameraController.Instance.SetLimitationPoints(cameraLimitRight, cameraLimitLeft, cameraLimitTop, cameraLimitDown);
+        AudioManager.Instance.ChangeMusic(MissionMode ? AudioManager.Instance.Music.GetMissionGeneral : ZombieMode ? AudioManager.Instance.Music.GetZombie : AudioManager.Instance.Music.TimeTrial);
 
         StartCoroutine(StartLevel());
     }

@@ -243,7 +243,7 @@ public class Menu_Armory : MonoBehaviourUI
         imagePrimaryGun.sprite = databaseManager.MachinGunsProfile.Items[index].UiIcon;
         databaseManager.MachinGunsProfile.SetGun(index);
         databaseManager.MachinGunsProfile.Save();
-        TxtPreGunName.text = databaseManager.MachinGunsProfile.Items[index].persianName;
+        TxtPreGunName.text = databaseManager.MachinGunsProfile.Items[index].GetName;
         TxtPreGunUpgradeLevel.text = databaseManager.MachinGunsProfile.Items[index].ClassLevel.ToString();
         UIHelper.Instance.titleGunLevel.SetText(TxtPreGunUpgradeLevel, false);
         TxtPreGunUpgradeLevel.text = string.Format(TxtPreGunUpgradeLevel.text, databaseManager.MachinGunsProfile.Items[index].upgradeLevel + 1);
@@ -253,7 +253,7 @@ public class Menu_Armory : MonoBehaviourUI
         imageSecondaryGun.sprite = databaseManager.HandGunsProfile.Items[index].UiIcon;
         databaseManager.HandGunsProfile.SetGun(index);
         databaseManager.HandGunsProfile.Save();
-        TxtSecGunName.text = databaseManager.HandGunsProfile.Items[index].persianName;
+        TxtSecGunName.text = databaseManager.HandGunsProfile.Items[index].GetName;
         TxtSecGunUpgradeLevel.text = databaseManager.HandGunsProfile.Items[index].ClassLevel.ToString();
         UIHelper.Instance.titleGunLevel.SetText(TxtSecGunUpgradeLevel, false);
         TxtSecGunUpgradeLevel.text = string.Format(TxtSecGunUpgradeLevel.text, databaseManager.HandGunsProfile.Items[index].upgradeLevel + 1);

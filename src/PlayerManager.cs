@@ -398,6 +398,7 @@ public class PlayerManager : MonoBehaviour
 
         hud.SetGrenadePointer(false);
         DatabaseManager.Instance.powerUp.Use(DatabaseManager.PowerUp.typePowerUp.Grenade);
+        hud.PowerupUpdate(DatabaseManager.PowerUp.typePowerUp.Grenade, -1);
 
         LevelManager.Instance.statistics.UseXGrenade++;
     }
@@ -420,6 +421,7 @@ public class PlayerManager : MonoBehaviour
         PlayerStateCurrent = PlayerState.InPowerup;
         health.AddHealth(DatabaseManager.Instance.powerUp.healthKitPower);
         DatabaseManager.Instance.powerUp.Use(DatabaseManager.PowerUp.typePowerUp.Health);
+        hud.PowerupUpdate(DatabaseManager.PowerUp.typePowerUp.Health, -1);
         SetCover(true);
         controller.CoverCurrentType(1);
         if (DelayusePowerup != null) StopCoroutine(DelayusePowerup);
@@ -442,6 +444,7 @@ public class PlayerManager : MonoBehaviour
         if (DelayusePowerup != null) StopCoroutine(DelayusePowerup);
         DelayusePowerup = StartCoroutine(DelayUsePowerUp(2));
         DatabaseManager.Instance.powerUp.Use(DatabaseManager.PowerUp.typePowerUp.Artillary);
+        hud.PowerupUpdate(DatabaseManager.PowerUp.typePowerUp.Artillary, -1);
         if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English)
             audioSFXSource.PlayOneShot(audioSfxArtillary[Random.RandomRange(0, audioSfxArtillary.Length)]);
         else

@@ -53,6 +53,7 @@ public sealed class UIManager : MonoBehaviour
         Header.SetActive(true);
         hudRoot.SetActive(false);
         Stage.SetActive(true);
+        AudioManager.Instance.ChangeMusic(AudioManager.Instance.Music.MainMenu);
         if(NowMainMenu3DObject)
         {
             NowMainMenu3DObject.SetActive(true);

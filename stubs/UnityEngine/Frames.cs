@@ -13,7 +13,7 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay) => destroys.Add((obj, Time.time + delay));
 
-        // One frame: Start where due, Update, coroutines, LateUpdate, OnGUI, trigger and particle collision checks, end-of-frame coroutines, destroys.
+        // One frame: Start where due, Update, coroutines, OnAnimatorIK, LateUpdate, OnGUI, trigger and particle collision checks, end-of-frame coroutines, destroys.
         public static void Step()
         {
             Time.frameCount++;
@@ -26,6 +26,7 @@ namespace UnityEngine
                 if (!mb.started && mb.awoken && mb.isActiveAndEnabled && !mb.destroyed) mb.RunStart();
             Send(list, "Update");
             Coroutine.Tick(false);
+            Send(list.Where(mb => MonoBehaviour.FindMessage(mb.GetType(), "OnAnimatorIK") != null && mb.GetComponent<Animator>() is Animator a && a.isActiveAndEnabled).ToArray(), "OnAnimatorIK"); // the Animator's IK pass
             Send(list, "LateUpdate");
             Send(list, "OnGUI");
             Physics.CheckTriggers();

@@ -23,7 +23,11 @@ namespace UnityEngine
             ["Menu_Perk.ImagePerkActive"] = 3,           // indexed by the active perk slot (perk.perkActives = new Item[3])
             ["Menu_Armory.ActivePerksShow"] = 3,         // one per active perk slot, read with perkActives[i]
             ["Menu_Armory.ActivePerksPowerShow"] = 3,    // indexed like ActivePerksShow
+            ["UILevelItem.Stars"] = 5,                   // Init walks i < 5 (a level's star targets)
         };
+
+        // References a scene leaves empty unless it sets them: a tutorial hint without a target button (a menu hint) points at none.
+        static readonly HashSet<string> leftEmpty = new HashSet<string> { "TutorialManager+TutorialSenario.buttonTarget" };
 
         // An inactive scene object holding the components (no Awake until Load).
         public static GameObject Add(string name, params Type[] components)
@@ -59,7 +63,8 @@ namespace UnityEngine
 
         static void FillFields(object obj, Func<GameObject> holder, List<Component> scene, int depth)
         {
-            foreach (var f in Serialized.Fields(obj.GetType()))
+            // A reference to the component's own type (a root, a parent) links it to others of its kind: a scene leaves it empty.
+            foreach (var f in Serialized.Fields(obj.GetType()).Where(f => !f.FieldType.IsInstanceOfType(obj) && !leftEmpty.Contains(f.DeclaringType.FullName + "." + f.Name)))
                 f.SetValue(obj, Fill(f.GetValue(obj), f.FieldType, f.Name, f.DeclaringType.FullName + "." + f.Name, holder, scene, depth));
         }
 

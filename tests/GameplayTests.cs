@@ -1,0 +1,213 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameplayTests : SceneTest
+{
+    const string Ok = "tap PopUpController.Ok", Fire = "tap PlayerManager.Shoot true", StopFire = "tap PlayerManager.Shoot false";
+
+    static LevelManager Level => LevelManager.Instance;
+    static PlayerManager Player => PlayerManager.Instance;
+    static DatabaseManager Data => DatabaseManager.Instance;
+
+    static void Shows(params string[] parts)
+    {
+        string screen = Screen;
+        foreach (string part in parts)
+            Assert.Contains(part, screen);
+    }
+
+    // Waits, as a player watching the level, until it is seen (at most that long).
+    static bool Until(System.Func<bool> seen, float seconds)
+    {
+        for (float waited = 0; waited < seconds && !seen(); waited += 0.5f)
+            Run("wait 0.5");
+        return seen();
+    }
+
+    // A returning player (a new one gets the tutorial first) opens the map of a mode and plays its level.
+    void Play(string map = "tap UIManager.OpenPageMapMisson", params (string key, int value)[] saved)
+    {
+        foreach (var (key, value) in saved)
+            PlayerPrefs.SetInt(key, value);
+        Restart();
+        Run(map, "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame", "wait 2");
+    }
+
+    // Level 1 of the first chapter, shot clear from its first cover: its enemies step out in the sights.
+    void WinFirstLevel()
+    {
+        Play();
+        Run(Fire);
+        Assert.True(Until(() => Level.endGame, 40));
+        Run(StopFire, "wait 8", Ok, Ok);
+    }
+
+    [Fact]
+    public void ALevelStartsAtTheFirstCoverWithTheChosenGear()
+    {
+        Restart();
+        Run("tap UIManager.OpenPerkPage", "tap Menu_Perk.BtnSelectPerk 3", "tap PopUpController.Answer true",
+            "tap UIManager.OpenPageMapMisson", "tap Menu_Map.SelectLevel 0", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame");
+        Shows("page: HUD", "HUD/TxtAllBullets: 240", "HUD/TxtTimer: 02:30", "HUD/levelTitle: Docks");
+        Assert.Equal("C1_L1(Clone)", Level.name);
+        Assert.Equal(Level.transform.Find("PlayerCover1").position, Player.transform.position);
+        Assert.Equal("Soldier(Clone)", Player.controller.CharacterObject.name);
+        Assert.Equal(("Colt(Clone)", "Uzi(Clone)"), (Player.Gun.name, Player.MachineGun.name));
+        Assert.Equal(60, Player.MachineGun.MagazineSize);
+        Run("wait 2");
+        Assert.True(Player.StartGame);
+        Shows("HUD/TxtTimer: 02:2");
+    }
+
+    [Fact]
+    public void ShotsInTheSightsHurtKillAndAreCounted()
+    {
+        Play();
+        Run(Fire, "wait 1.5", "axis 0 0.12", "wait 0.3", "axis 0 0", "wait 3");
+        Assert.Contains(Level.Enemies.enemies, e => e.gameObject.activeSelf && e.GetComponent<HealthController>().Health < 100);
+        Run("wait 10");
+        Assert.True(Level.statistics.MachineGunKill >= 1 && Level.Enemies.AllDeadEnemiesCounter >= 1);
+        Assert.True(Level.statistics.Headshot >= 1);
+        Assert.True(Player.MachineGun.AllBullets < 240);
+        Shows("HUD/TxtAllBullets: " + Player.MachineGun.AllBullets);
+    }
+
+    [Fact]
+    public void ReloadRefillsTheMagazineTheOtherGunIsTakenAndCoversChange()
+    {
+        Play();
+        Run(Fire, "wait 1", StopFire);
+        GunController uzi = Player.currentGun;
+        int all = uzi.AllBullets;
+        Assert.True(uzi.CurrentBullets < uzi.MagazineSize);
+        Run("tap PlayerManager.Reload");
+        Assert.False(HUD.instance.ShootBtn.interactable);
+        Run(Fire, StopFire);
+        Assert.Equal((uzi.MagazineSize, all), (uzi.CurrentBullets, uzi.AllBullets));
+
+        Run("tap PlayerManager.ChangeGun", "wait 1");
+        Assert.Same(Player.Gun, Player.currentGun);
+        Shows("HUD/TxtAllBullets: 64");
+        Run("tap PlayerManager.CoverInOut", "wait 1");
+        Assert.Equal(PlayerManager.PlayerState.InCover, Player.PlayerStateCurrent);
+        CoverPosController first = Player.coverCurrent;
+        Run("tap PlayerManager.ChangeCover false");
+        Assert.Same(first, Player.coverCurrent);
+        Run("tap PlayerManager.ChangeCover true", "wait 2");
+        Assert.Same(first.RightCoverPos, Player.coverCurrent);
+        Assert.Equal(first.RightCoverPos.transform.position, Player.transform.position);
+    }
+
+    [Fact]
+    public void AGrenadeHurtsWhereItLandsAndAKitHeals()
+    {
+        Play();
+        Run("wait 2", "tap PlayerManager.GrenadePreapare", "axis 0 0.3", "wait 0.5", "axis 0 0", "tap PlayerManager.GrenadeDrop", "wait 2");
+        Assert.Equal(2, Level.statistics.GrenadeKill);
+        Assert.Equal(2, Data.powerUp.items[0].Repository);
+        Assert.False(HUD.instance.GrenadeBtn.interactable);
+        Assert.DoesNotContain("HUD/GrenadeCount", Screen);
+
+        Run("wait 12");
+        float hurt = Player.health.Health;
+        Assert.True(hurt < 100);
+        Run("tap PlayerManager.UseHealthKit");
+        Assert.Equal(Mathf.Min(100, hurt + Data.powerUp.healthKitPower), Player.health.Health);
+        Assert.Equal(2, Data.powerUp.items[1].Repository);
+    }
+
+    [Fact]
+    public void EnemiesTakeCoverShootAndThrowGrenades()
+    {
+        WinFirstLevel();
+        Run("click BtnNextLevel");
+        EnemeyController boss = Level.Enemies.enemies.First(e => e.EnemyType == EnemeyController.Type.boss);
+        Assert.True(Until(() => Vector3.Distance(boss.transform.position, boss.CoverPos.transform.position) < 0.5f, 10));
+        Assert.True(Until(() => boss.OutCover && Vector3.Distance(boss.transform.position, boss.CoverPos.ShootingPoint.position) < 0.5f, 10));
+        Assert.True(Until(() => Player.health.Health < 100, 10));
+        Assert.True(Until(() => HUD.instance.grenadEnemyIcon.activeSelf, 20));
+        Assert.True(Until(() => Player.health.Health <= 50, 10));
+    }
+
+    [Fact]
+    public void AllEnemiesDeadWinsAndIsSavedDeathLoses()
+    {
+        WinFirstLevel();
+        Shows("PopUpStatistics/Root/Header: Mission complete!", "Stars/Star3/Desc: Headshots: 1", "RewardCoin/Result: 400",
+            "BtnNextLevel/Text: Next level");
+        Assert.Equal(new[] { 1, 1, 0 }, Level.statistics.Stars);
+        Restart();
+        Shows("Menu_Header/TxtCoin: 900", "Menu_Header/TxtStar: 2");
+        Run("tap UIManager.OpenPageMapMisson");
+        Shows("Menu_Map/textLevelDescriptions: Warehouse");
+
+        Run("tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame");
+        Assert.True(Until(() => Player.Dead, 40));
+        Run("wait 8");
+        Shows("PopUpStatistics/Root/Header: Mission failed", "RewardCoin/Result: 0");
+        Assert.DoesNotContain("BtnNextLevel", Screen);
+    }
+
+    [Fact]
+    public void AWaveEndsWithItsPopupAndTheNextOneComes()
+    {
+        Play("tap UIManager.OpenPageMapEndLess", ("C1_L1_Star", 111), ("C1_L2_Star", 11));
+        Run(Fire);
+        Assert.True(Until(() => PopUpController.isOpen, 40));
+        Run(StopFire);
+        Shows("popup: Wave 1 is done! The next wave has 4 enemies. Reward: 500 coins");
+        Assert.Equal(1000, Data.CurrencyProfile.Coin.Value);
+        Run(Ok, "wait 5");
+        Assert.Equal(1, Level.WaveIndex);
+        Assert.Contains(Level.Enemies.enemies, e => e.gameObject.activeSelf && !e.dead);
+        Shows("HUD/TxtTimer: 01:2");
+    }
+
+    [Fact]
+    public void PauseStopsTimeResumesAndLeavesToTheMenu()
+    {
+        Play();
+        Run("tap InputManager.BtnPauseGame");
+        Shows("popup: Paused. Back to the menu?");
+        float left = Level.remainTime;
+        Run("wait 3");
+        Assert.Equal(left, Level.remainTime);
+        Run("tap PopUpController.Answer false", "wait 1");
+        Assert.True(Level.remainTime < left);
+        Run("tap InputManager.BtnPauseGame", "tap PopUpController.Answer true");
+        Shows("page: Menu_Main");
+        Assert.False(Level);
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void ARepeatedWinKeepsItsStarsAndPaysATenth()
+    {
+        WinFirstLevel();
+        Run("click BtnReGame", "wait 2", Fire);
+        Assert.True(Until(() => Level.endGame, 40));
+        Assert.Equal(new[] { 2, 2, 0 }, Level.statistics.Stars);
+        Assert.Equal(30, Level.statistics.RewardCoin);
+        Assert.Equal(930, Data.CurrencyProfile.Coin.Value);
+    }
+
+    [Fact]
+    public void TheBestWaveIsKept()
+    {
+        Play("tap UIManager.OpenPageMapZombie", ("C1_L1_Star", 1));
+        Run(Fire);
+        Assert.True(Until(() => PopUpController.isOpen, 40));
+        Run(Ok);
+        Assert.True(Until(() => Level.endGame, 90));
+        Run("wait 8");
+        Shows("PopUpStatistics/Root/Header: Mission failed", "WaveNum/Result: 2");
+        Assert.Equal(1, PlayerPrefs.GetInt("KEYZombie0"));
+        Run("click BtnReGame");
+        Assert.True(Until(() => Level.endGame, 60));
+        Run("wait 8");
+        Shows("WaveNum/Result: 1");
+        Restart();
+        Assert.Equal(1, PlayerPrefs.GetInt("KEYZombie0"));
+    }
+}
