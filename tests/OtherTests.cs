@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -6,13 +7,14 @@ using Xunit;
 
 public class OtherTests : SceneTest
 {
-    const string VestHint = "Hint/Text: Buy a vest: it keeps you alive in cover.";
+    const string Ok = "tap PopUpController.Ok", Fire = "tap PlayerManager.Shoot true", StopFire = "tap PlayerManager.Shoot false";
+    static readonly string[] StartLevel = { "tap UIManager.OpenPageMapMisson", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame" };
 
     [Fact]
     public void ATutorialHintShowsOnAPageAndClosesOnItsButton()
     {
         Run("tap UIManager.OpenPerkPage");
-        Assert.Contains(VestHint, Screen);
+        Assert.Contains("Hint/Text: Buy a vest: it keeps you alive in cover.", Screen);
         Run("click Hint/Close");
         Assert.DoesNotContain("Hint/Text", Screen);
     }
@@ -33,9 +35,6 @@ public class OtherTests : SceneTest
         Run("tap UIManager.OpenPerkPage");
         Assert.DoesNotContain("Hint/Text", Screen);
     }
-
-    const string Ok = "tap PopUpController.Ok", Fire = "tap PlayerManager.Shoot true", StopFire = "tap PlayerManager.Shoot false";
-    static readonly string[] StartLevel = { "tap UIManager.OpenPageMapMisson", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame" };
 
     [Fact]
     public void ItemsTheNewStarsUnlockAreAnnouncedOneEach()
@@ -120,7 +119,7 @@ public class OtherTests : SceneTest
     {
         MenuLocationController location = Object.FindObjectsOfType<MenuLocationController>().Single();
         Assert.NotNull(location.transform.Find("PlayerSpawn").GetComponentInChildren<GunController>());
-        var seen = new System.Collections.Generic.HashSet<string>();
+        var seen = new HashSet<string>();
         for (int i = 0; i < 8; i++, Run("wait 0.25"))
             seen.Add(ActiveCamera(location));
         Assert.Equal(new[] { "Camera1", "Camera2" }, seen.OrderBy(c => c));

@@ -60,7 +60,7 @@ namespace UnityEngine
             while ((Coroutine.running.Count > 0 || destroys.Count > 0) && Time.unscaledTime < end);
         }
 
-        // Destroys every object and resets time, input, logs, random and the prefab cache.
+        // Destroys every object and resets time, input, logs, random, the prefab cache and the instance ids (so each test repeats).
         public static void Reset()
         {
             foreach (var go in GameObject.sceneObjects.ToArray())
@@ -77,6 +77,7 @@ namespace UnityEngine
             Random.InitState(Random.DefaultSeed);
             Resources.Clear();
             SceneHelper.added.Clear();
+            Object.nextId = 0;
         }
     }
 
