@@ -253,6 +253,18 @@ public class MenuTests : SceneTest
         Restart();
         Shows("Menu_Header/TxtCoin: 5,500");
         Assert.Equal("coin_pack_2", Data.Store.StoreIAP);
+        Assert.Contains("Resource Source Coin 5000 Store CoinPack", GameAnalyticsSDK.GameAnalytics.Events);
+    }
+
+    [Fact]
+    public void AWrongCommandOrNameSaysSoAndTheRunGoesOn()
+    {
+        Assert.Contains("unknown command: jump", Run("jump"));
+        Assert.Contains("not in the scene: Menu_Nothing", Run("tap Menu_Nothing.Show"));
+        Assert.Contains("no such method: UIManager.OpenNothing", Run("tap UIManager.OpenNothing"));
+        Assert.Contains("no Button named Nothing", Run("click Nothing"));
+        Run("tap UIManager.OpenPageArmory");
+        Shows("page: Menu_Armory");
     }
 
     [Fact]
