@@ -49,14 +49,6 @@ public class AnalyticsManager : MonoBehaviour
         GameAnalytics.SetCustomDimension02(databaseManager.abtesting.GetABtestingType());
     }
 
-    void OnApplicationPause(bool pause)
-    {
-        if (pause)
-        {
-            DatabaseManager.Instance.Profile.SavePlayedTime();
-        }
-    }
-
     void OnApplicationQuit()
     {
         DatabaseManager.Instance.Profile.SavePlayedTime();

@@ -1,34 +1,14 @@
-using System.Collections;
-using UnityEngine;
 using UnityEngine.Events;
 
-public class CoroutineManager : MonoBehaviour
+public class CoroutineManager
 {
-    private static CoroutineManager m_instance;
-
-    public static CoroutineManager Instance
-    {
-        get
-        {
-            if (!m_instance)
-            {
-                m_instance = new GameObject("CoroutineManager").AddComponent<CoroutineManager>();
-            }
-            return m_instance;
-        }
-    }
+    public static readonly CoroutineManager Instance = new CoroutineManager();
 
     /// <summary>
-    /// Runs the action after delay seconds of real time (it runs while the game is paused too).
+    /// Runs the action after delay seconds of real time (it runs while the game is paused too), through InvokeManager.
     /// </summary>
     public void CallAction(UnityAction action, float delay)
     {
-        StartCoroutine(CallActionCoroutine(action, delay));
-    }
-
-    IEnumerator CallActionCoroutine(UnityAction action, float delay)
-    {
-        yield return new WaitForSecondsRealtime(delay);
-        action();
+        InvokeManager.Instance.Add(action, delay, false);
     }
 }

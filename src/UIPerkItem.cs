@@ -29,7 +29,7 @@ public class UIPerkItem : MonoBehaviour
         index = Index;
         DatabaseManager.Perk.Item item = DatabaseManager.Instance.perk.item[index];
         icon.sprite = item.sprite;
-        txtName.text = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English ? item.englishName : item.persianName;
+        txtName.text = item.GetName;
         txtPower.text = item.PowerX.ToString() + "X";
 
         button.onClick.RemoveAllListeners();
