@@ -64,6 +64,9 @@ public static class MainScene
                 Input.SetAxis("Horizontal", float.Parse(words[1], CultureInfo.InvariantCulture));
                 Input.SetAxis("Vertical", float.Parse(words[2], CultureInfo.InvariantCulture));
                 return "";
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                return "";
             case "wait":
                 Frames.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
                 return "";

@@ -587,6 +587,7 @@ public class HUD : MonoBehaviour
     {
         StartCoroutine(AlterTimeEndAnimate(timer));
         TimeBackground.color = AlterTimerColor;
+        AudioManager.Instance.SFX.PlayAlarmEndTime();
     }
 
     public void AlterTimeEndReset()

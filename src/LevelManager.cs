@@ -289,6 +289,7 @@ public class LevelManager : MonoBehaviour
 
     IEnumerator ShowResult(bool win)
     {
+        if (AudioManager.Instance.SFX.AlarmEndTimeIsPlaying) AudioManager.Instance.SFX.AlarmEndTime.Stop();
         DatabaseManager.Statistics record = DatabaseManager.Instance.statistics;
         record.SetVariables("HandGunKill", statistics.HandGunKill);
         record.SetVariables("MachineGunKill", statistics.MachineGunKill);

@@ -56,7 +56,7 @@ public class GameplayTests : SceneTest
         Assert.Equal(("Colt(Clone)", "Uzi(Clone)"), (Player.Gun.name, Player.MachineGun.name));
         Assert.Equal(60, Player.MachineGun.MagazineSize);
         Run("wait 2");
-        Assert.True(Player.StartGame);
+        Assert.True(Player.StartGame && CameraController.Instance.gameObject.activeSelf);
         Shows("HUD/TxtTimer: 02:2");
     }
 

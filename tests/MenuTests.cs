@@ -49,14 +49,14 @@ public class MenuTests : SceneTest
     [Fact]
     public void PagesOpenAndGoBackAndEscapeAsksToExit()
     {
-        Run("tap UIManager.OpenSettingPage", "tap UIManager.OpenProfilePage");
+        Run("tap UIManager.OpenSettingPage", "wait 1");
+        Assert.Equal((false, true), (Menu_Main.Instance.gameObject.activeSelf, Menu_Setting.Instance.gameObject.activeSelf));
+        Run("tap UIManager.OpenProfilePage");
         Shows("page: Menu_Profile");
         Assert.DoesNotContain("Menu_Setting/", Screen);
         Run("tap UIManager.BackPage");
         Shows("page: Menu_Setting");
-        Run("tap UIManager.BackToMenu");
-        Input.PressKey(KeyCode.Escape);
-        Run("wait 0.1");
+        Run("tap UIManager.BackToMenu", "key Escape");
         Shows("page: Menu_Main", "popup: Do you want to exit the game?");
         Assert.DoesNotContain("Application.Quit", Run("tap PopUpController.Answer false"));
         Assert.DoesNotContain("popup:", Screen);

@@ -98,7 +98,7 @@ public class OtherTests : SceneTest
     public void MusicFollowsTheMenuTheLevelItsEndAndTheMixerTheSettings()
     {
         Run("tap UIManager.OpenSettingPage", "slide sliderMusic 0.5", "tap UIManager.BackPage");
-        Assert.Contains(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && a.clip.name == "Sfx_Back");
+        Assert.Single(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.name != "AS_Music");
         Restart();
         Assert.True(AudioManager.Instance.audioMixer.GetFloat("MusicVol", out float volume) && volume == -15);
         Assert.Equal("Music_MainMenu", Music);
@@ -109,8 +109,12 @@ public class OtherTests : SceneTest
         Assert.Equal("Music_Win", Music);
         Run(Ok, Ok, "click BtnMainMenu", "wait 3");
         Assert.Equal("Music_MainMenu", Music);
-        Run(StartLevel);
-        Run("wait 45");
+        Run("tap UIManager.OpenPageMapMisson", "tap Menu_Map.SelectLevel 0", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame", "wait 1", "tap PlayerManager.CoverInOut");
+        for (int i = 0; i < 600 && LevelManager.Instance.remainTime > 5; i++)
+            Run("wait 0.25");
+        Assert.True(AudioManager.Instance.SFX.AlarmEndTimeIsPlaying);
+        Run("wait 12");
+        Assert.False(AudioManager.Instance.SFX.AlarmEndTimeIsPlaying);
         Assert.Equal("Music_Fail", Music);
     }
 

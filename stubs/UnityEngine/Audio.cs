@@ -22,8 +22,8 @@ namespace UnityEngine
         bool playing;
         float end;
 
-        // Playing from Play until Stop; a clip that is not looped and has a length ends after it (real time).
-        public bool isPlaying => playing && (loop || clip == null || clip.length <= 0f || Time.realtimeSinceStartup < end);
+        // Playing a clip from Play until Stop; one that is not looped ends once its length has passed (real time; at once for length 0).
+        public bool isPlaying => playing && clip != null && (loop || Time.realtimeSinceStartup < end);
         public void Play()
         {
             playing = true;

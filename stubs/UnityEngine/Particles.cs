@@ -1,4 +1,4 @@
-// Stand-in for Unity's ParticleSystem: counts what it emits; emitted particles fly along its forward and hit the first collider (OnParticleCollision).
+// Stand-in for Unity's ParticleSystem: emitted particles fly along its forward and hit the first collider (OnParticleCollision).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,15 +15,12 @@ namespace UnityEngine
 
         internal static readonly List<ParticleSystem> pending = new List<ParticleSystem>();
         public float emissionRate = 10f;
-        int emitted, unresolved;
+        int unresolved;
         readonly List<ParticleCollisionEvent> collisions = new List<ParticleCollisionEvent>();
 
-        // Stand-in only: how many particles Emit has made.
-        public int emittedCount => emitted;
         public void Emit(int count)
         {
             if (count <= 0) return;
-            emitted += count;
             if (unresolved == 0) pending.Add(this);
             unresolved += count;
         }

@@ -108,10 +108,11 @@ namespace UnityEngine
             [typeof(Collider)] = typeof(BoxCollider), [typeof(Renderer)] = typeof(MeshRenderer),
         };
 
-        // The scene's component of exactly that type, else a blank child object named after the field.
+        // The scene's game component of exactly that type, or an engine component (Animator, Camera...) on the holder's own object, else a blank child object named after the field.
         static Object Blank(Type t, string name, Func<GameObject> holder, List<Component> scene, int depth)
         {
-            if (t != typeof(Transform) && t != typeof(RectTransform) && scene.FirstOrDefault(c => c.GetType() == t) is Component found) return found;
+            if (t.Assembly != typeof(Object).Assembly && scene.FirstOrDefault(c => c.GetType() == t) is Component found) return found;
+            if (t != typeof(GameObject) && t != typeof(Transform) && t != typeof(RectTransform) && t.Assembly == typeof(Object).Assembly && holder().GetComponent(t) is Component own) return own;
             if (depth >= MaxDepth) return null;
             if (t.IsAbstract && !concrete.TryGetValue(t, out t)) return null;
             var go = new GameObject(name);

@@ -17,7 +17,6 @@ namespace UnityEngine
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root => m_Parent == null ? this : m_Parent.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 position
