@@ -131,6 +131,16 @@ public class GameplayTests : SceneTest
     }
 
     [Fact]
+    public void TheCarInLighthouseShootsThePlayer()
+    {
+        Play("tap UIManager.OpenPageMapMisson", ("C1_L1_Star", 111), ("C1_L2_Star", 11));
+        Shows("HUD/levelTitle: Lighthouse");
+        EnemyVehicleController car = Level.Enemies.specialEnemies.Single();
+        Assert.True(Until(() => car.TargetHealth == Player.health, 30));
+        Assert.True(Player.health.Health < 100);
+    }
+
+    [Fact]
     public void AllEnemiesDeadWinsAndIsSavedDeathLoses()
     {
         WinFirstLevel();
