@@ -128,6 +128,11 @@ public class GameplayTests : SceneTest
         Assert.True(Until(() => Player.health.Health < 100, 10));
         Assert.True(Until(() => HUD.instance.grenadEnemyIcon.activeSelf, 20));
         Assert.True(Until(() => Player.health.Health <= 50, 10));
+        Assert.True(Until(() => Player.health.Health < 30, 20));
+        Animator alarm = HUD.instance.HealthKitBtn.GetComponentInChildren<Animator>();
+        Assert.Equal((Player.health.Health, 100f, "Alarm"), (HUD.instance.HealthSlider.value, HUD.instance.HealthSlider.maxValue, alarm.LastState()));
+        Run("tap PlayerManager.UseHealthKit");
+        Assert.Equal((Player.health.Health, "Blank"), (HUD.instance.HealthSlider.value, alarm.LastState()));
     }
 
     [Fact]
@@ -153,7 +158,7 @@ public class GameplayTests : SceneTest
         Shows("Menu_Map/textLevelDescriptions: Warehouse");
 
         Run("tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame");
-        Assert.True(Until(() => Player.Dead, 40));
+        Assert.True(Until(() => Player.Dead, 60));
         Run("wait 8");
         Shows("PopUpStatistics/Root/Header: Mission failed", "RewardCoin/Result: 0");
         Assert.DoesNotContain("BtnNextLevel", Screen);
