@@ -16,6 +16,8 @@ public class OtherTests : SceneTest
         Run("tap UIManager.OpenPerkPage");
         Assert.Contains("Hint/Text: Buy a vest: it keeps you alive in cover.", Screen);
         Run("click Hint/Close");
+        Assert.Contains("Hint/Text: Buy the double magazine: more bullets before each reload.", Screen);
+        Run("click Hint/Close");
         Assert.DoesNotContain("Hint/Text", Screen);
     }
 
