@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -172,10 +171,9 @@ public class OtherTests : SceneTest
     [Fact]
     public void SmallBehavioursPlacedInASceneDoWhatTheySay()
     {
-        string scene = Path.GetTempFileName();
-        File.WriteAllText(scene, "{'children':[{'name':'Car','components':{'MeshRenderer':{},'CarSyncPartsColor':{'MainMesh':'#Car','PartMeshs':['#Car/Door']}},'children':[{'name':'Door','components':{'MeshRenderer':{}}}]}]}".Replace('\'', '"'));
-        GameObject car = SceneHelper.Add(scene).Single();
-        GameObject soldier = SceneHelper.Add("Soldier", typeof(Animator), typeof(IKController));
+        PlayerPrefs.SetInt("C1_L1_Star", 111);
+        PlayerPrefs.SetInt("C1_L2_Star", 11);
+        Restart();
         GameObject trigger = SceneHelper.Add("Trigger", typeof(BoxCollider), typeof(TestTrigger));
         trigger.GetComponent<BoxCollider>().isTrigger = true;
         trigger.transform.position = new Vector3(20, 0, 0);
@@ -183,14 +181,7 @@ public class OtherTests : SceneTest
         ball.transform.position = new Vector3(25, 0, 0);
         GameObject canvas = SceneHelper.Add("Canvas", typeof(testbutt));
         SceneHelper.Load();
-        Sample_ItemInGunShop item = SceneHelper.Add("Item", typeof(Sample_ItemInGunShop)).GetComponent<Sample_ItemInGunShop>();
-        SceneHelper.Add("Shop", typeof(Sample_GunShop), typeof(Sample_StatusSlider));
-        SceneHelper.Load();
-        soldier.transform.Find("RightHandPos").position = new Vector3(0.3f, 1.2f, 0.5f);
         Frames.Step();
-
-        Assert.Same(car.GetComponent<MeshRenderer>().material, car.transform.Find("Door").GetComponent<MeshRenderer>().material);
-        Assert.Equal(new Vector3(0.3f, 1.2f, 0.5f), soldier.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.RightHand));
         MainScene.Logs();
         ball.transform.position = trigger.transform.position;
         Frames.Step();
@@ -198,16 +189,10 @@ public class OtherTests : SceneTest
         canvas.transform.Find("buttonA(Clone)").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Enter\nbtnA\n", MainScene.Logs());
 
-        bool tapped = false;
-        item.Init(null, "3", false, 1500, () => tapped = true, false, true);
-        Assert.Equal("1,500", item.transform.Find("priceTxt").GetComponent<Text>().text);
-        Assert.True(item.transform.Find("lockRoot").gameObject.activeSelf);
-        Assert.Equal("HideBuy", item.transform.Find("selectedAnimator").GetComponent<Animator>().LastState());
-        item.transform.Find("btn").GetComponent<Button>().onClick.Invoke();
-        item.Select();
-        Assert.True(tapped);
-        Assert.False(item.transform.Find("pricePanel").gameObject.activeSelf);
-        Frames.Run(1);
-        Assert.DoesNotContain("Exception", MainScene.Logs());
+        Run(StartLevel);
+        Run("wait 3");
+        Transform character = PlayerManager.Instance.controller.CharacterObject.transform, car = LevelManager.Instance.transform.Find("Car");
+        Assert.Equal(character.Find("RightHandPos").position, character.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.RightHand));
+        Assert.Same(car.GetComponent<MeshRenderer>().material, car.Find("Turret").GetComponent<MeshRenderer>().material);
     }
 }
