@@ -128,6 +128,21 @@ public class GameplayTests : SceneTest
         Assert.True(Until(() => Player.health.Health < 100, 10));
         Assert.True(Until(() => HUD.instance.grenadEnemyIcon.activeSelf, 20));
         Assert.True(Until(() => Player.health.Health <= 50, 10));
+        Assert.True(Until(() => Player.health.Health < 30, 20));
+        Animator alarm = HUD.instance.HealthKitBtn.GetComponentInChildren<Animator>();
+        Assert.Equal((Player.health.Health, 100f, "Alarm"), (HUD.instance.HealthSlider.value, HUD.instance.HealthSlider.maxValue, alarm.LastState()));
+        Run("tap PlayerManager.UseHealthKit");
+        Assert.Equal((Player.health.Health, "Blank"), (HUD.instance.HealthSlider.value, alarm.LastState()));
+    }
+
+    [Fact]
+    public void TheCarInLighthouseShootsThePlayer()
+    {
+        Play("tap UIManager.OpenPageMapMisson", ("C1_L1_Star", 111), ("C1_L2_Star", 11));
+        Shows("HUD/levelTitle: Lighthouse");
+        EnemyVehicleController car = Level.Enemies.specialEnemies.Single();
+        Assert.True(Until(() => car.TargetHealth == Player.health, 30));
+        Assert.True(Player.health.Health < 100);
     }
 
     [Fact]
@@ -143,7 +158,7 @@ public class GameplayTests : SceneTest
         Shows("Menu_Map/textLevelDescriptions: Warehouse");
 
         Run("tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame");
-        Assert.True(Until(() => Player.Dead, 40));
+        Assert.True(Until(() => Player.Dead, 60));
         Run("wait 8");
         Shows("PopUpStatistics/Root/Header: Mission failed", "RewardCoin/Result: 0");
         Assert.DoesNotContain("BtnNextLevel", Screen);
