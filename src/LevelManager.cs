@@ -220,6 +220,7 @@ public class LevelManager : MonoBehaviour
             else if (StarTargetDone(stars.targets[i]))
             {
                 stars.SetTargetDone(i);
+                if (i > 0) hud.missionQuests.Done(i - 1);
                 statistics.Stars[i] = 1;
             }
         }
@@ -306,6 +307,8 @@ public class LevelManager : MonoBehaviour
         record.Save();
 
         yield return new WaitForSeconds(ShowResultDelay);
+        if (win && TutorialMode) UIHelper.Instance.ShowPopTutorialCongrats();
+        yield return new WaitWhile(() => PopUpController.show);
         PopUpStatistics.Instance.ShowStatisticsResult(win, MissionMode);
     }
     #endregion

@@ -409,6 +409,8 @@ public class PlayerManager : MonoBehaviour
         FXManager.Instance.GrenadePlayerOff();
         controller.Grenade(0);
         hud.ActivateAllButtonsRoot(true);
+        PlayerStateCurrent = previousPlayerState;
+        hud.TurnOnPointer(true);
     }
 
 

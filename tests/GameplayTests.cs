@@ -115,6 +115,11 @@ public class GameplayTests : SceneTest
         Run("tap PlayerManager.UseHealthKit");
         Assert.Equal(Mathf.Min(100, hurt + Data.powerUp.healthKitPower), Player.health.Health);
         Assert.Equal(2, Data.powerUp.items[1].Repository);
+
+        int bullets = Player.currentGun.AllBullets;
+        Run("wait 2", "tap PlayerManager.GrenadePreapare", "tap PlayerManager.GrenadeCancel", Fire, "wait 0.5");
+        Assert.True(Player.currentGun.AllBullets < bullets && HUD.instance.GunPointer.activeSelf);
+        Assert.Equal(2, Data.powerUp.items[0].Repository);
     }
 
     [Fact]
@@ -135,7 +140,8 @@ public class GameplayTests : SceneTest
     {
         WinFirstLevel();
         Shows("PopUpStatistics/Root/Header: Mission complete!", "Stars/Star3/Desc: Headshots: 1", "RewardCoin/Result: 400",
-            "BtnNextLevel/Text: Next level");
+            "BtnNextLevel/Text: Next level", "HUD/MissionQuests/Star1/Checked: Done");
+        Assert.DoesNotContain("Star2/Checked", Screen);
         Assert.Equal(new[] { 1, 1, 0 }, Level.statistics.Stars);
         Restart();
         Shows("Menu_Header/TxtCoin: 900", "Menu_Header/TxtStar: 2");
@@ -147,6 +153,19 @@ public class GameplayTests : SceneTest
         Run("wait 8");
         Shows("PopUpStatistics/Root/Header: Mission failed", "RewardCoin/Result: 0");
         Assert.DoesNotContain("BtnNextLevel", Screen);
+    }
+
+    [Fact]
+    public void TheTutorialsWinCongratulatesOnce()
+    {
+        Run("tap UIManager.OpenPageMapMisson", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame", "wait 2", Fire);
+        Assert.True(Until(() => Level.endGame, 40));
+        Run(StopFire, "wait 4");
+        Shows("HUD/levelTitle: Training", "popup: Well done, you are ready!");
+        Run(Ok, "wait 8", Ok, Ok, "wait 1", "click BtnReGame", "wait 2", Fire);
+        Assert.True(Until(() => Level.endGame, 40));
+        Run(StopFire, "wait 4");
+        Assert.DoesNotContain("Well done", Screen);
     }
 
     [Fact]
