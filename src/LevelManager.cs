@@ -308,8 +308,11 @@ public class LevelManager : MonoBehaviour
         record.Save();
 
         yield return new WaitForSeconds(ShowResultDelay);
-        if (win && TutorialMode) UIHelper.Instance.ShowPopTutorialCongrats();
-        yield return new WaitWhile(() => PopUpController.show);
+        if (win && TutorialMode)
+        {
+            UIHelper.Instance.ShowPopTutorialCongrats();
+            yield return new WaitWhile(() => PopUpController.show);
+        }
         PopUpStatistics.Instance.ShowStatisticsResult(win, MissionMode);
     }
     #endregion

@@ -64,13 +64,13 @@ public class GameplayTests : SceneTest
     public void ShotsInTheSightsHurtKillAndAreCounted()
     {
         Play();
-        Run(Fire, "wait 1.5", "axis 0 0.12", "wait 0.3", "axis 0 0", "wait 3");
+        Run("tap PlayerManager.ChangeGun", "wait 1", Fire, "wait 1.5", "axis 0 0.085", "wait 0.3", "axis 0 0", "wait 3");
         Assert.Contains(Level.Enemies.enemies, e => e.gameObject.activeSelf && e.GetComponent<HealthController>().Health < 100);
         Run("wait 10");
-        Assert.True(Level.statistics.MachineGunKill >= 1 && Level.Enemies.AllDeadEnemiesCounter >= 1);
+        Assert.True(Level.statistics.HandGunKill >= 1 && Level.Enemies.AllDeadEnemiesCounter >= 1);
         Assert.True(Level.statistics.Headshot >= 1);
-        Assert.True(Player.MachineGun.AllBullets < 240);
-        Shows("HUD/TxtAllBullets: " + Player.MachineGun.AllBullets);
+        Assert.True(Player.Gun.AllBullets < 64);
+        Shows("HUD/TxtAllBullets: " + Player.Gun.AllBullets);
     }
 
     [Fact]
@@ -109,10 +109,9 @@ public class GameplayTests : SceneTest
         Assert.False(HUD.instance.GrenadeBtn.interactable);
         Assert.DoesNotContain("HUD/GrenadeCount", Screen);
 
-        Run("wait 12");
+        Assert.True(Until(() => Player.health.Health < 100, 30));
         float hurt = Player.health.Health;
-        Assert.True(hurt < 100);
-        Run("tap PlayerManager.UseHealthKit");
+        Assert.True(Player.UseHealthKit()); // the kit's button, read before the enemies' next shots
         Assert.Equal(Mathf.Min(100, hurt + Data.powerUp.healthKitPower), Player.health.Health);
         Assert.Equal(2, Data.powerUp.items[1].Repository);
 

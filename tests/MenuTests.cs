@@ -58,6 +58,7 @@ public class MenuTests : SceneTest
         Shows("page: Menu_Setting");
         Run("tap UIManager.BackToMenu", "key Escape");
         Shows("page: Menu_Main", "popup: Do you want to exit the game?");
+        Assert.Equal((true, false), (Menu_Main.Instance.gameObject.activeSelf, Menu_Setting.Instance.gameObject.activeSelf));
         Assert.DoesNotContain("Application.Quit", Run("tap PopUpController.Answer false"));
         Assert.DoesNotContain("popup:", Screen);
     }
