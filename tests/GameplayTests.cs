@@ -17,14 +17,6 @@ public class GameplayTests : SceneTest
             Assert.Contains(part, screen);
     }
 
-    // Waits, as a player watching the level, until it is seen (at most that long).
-    static bool Until(System.Func<bool> seen, float seconds)
-    {
-        for (float waited = 0; waited < seconds && !seen(); waited += 0.5f)
-            Run("wait 0.5");
-        return seen();
-    }
-
     // A returning player (a new one gets the tutorial first) opens the map of a mode and plays its level.
     void Play(string map = "tap UIManager.OpenPageMapMisson", params (string key, int value)[] saved)
     {

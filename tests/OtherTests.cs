@@ -111,8 +111,7 @@ public class OtherTests : SceneTest
         Run(Ok, Ok, "click BtnMainMenu", "wait 3");
         Assert.Equal("Music_MainMenu", Music);
         Run("tap UIManager.OpenPageMapMisson", "tap Menu_Map.SelectLevel 0", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame", "wait 1", "tap PlayerManager.CoverInOut");
-        for (int i = 0; i < 600 && LevelManager.Instance.remainTime > 5; i++)
-            Run("wait 0.25");
+        Assert.True(Until(() => LevelManager.Instance.remainTime <= 5, 150));
         Assert.True(AudioManager.Instance.SFX.AlarmEndTimeIsPlaying);
         Run("wait 12");
         Assert.False(AudioManager.Instance.SFX.AlarmEndTimeIsPlaying);

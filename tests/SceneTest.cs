@@ -33,6 +33,14 @@ public abstract class SceneTest : IDisposable
         return said;
     }
 
+    // Waits, as a player watching the level, until it is seen (at most that long).
+    protected static bool Until(Func<bool> seen, float seconds)
+    {
+        for (float waited = 0; waited < seconds && !seen(); waited += 0.5f)
+            Run("wait 0.5");
+        return seen();
+    }
+
     protected static string Screen => MainScene.Show();
 
     public void Dispose() => Frames.Reset();

@@ -111,8 +111,9 @@ namespace UnityEngine
         // The scene's game component of exactly that type, or an engine component (Animator, Camera...) on the holder's own object, else a blank child object named after the field.
         static Object Blank(Type t, string name, Func<GameObject> holder, List<Component> scene, int depth)
         {
-            if (t.Assembly != typeof(Object).Assembly && scene.FirstOrDefault(c => c.GetType() == t) is Component found) return found;
-            if (t != typeof(GameObject) && t != typeof(Transform) && t != typeof(RectTransform) && t.Assembly == typeof(Object).Assembly && holder().GetComponent(t) is Component own) return own;
+            bool engine = t.Assembly == typeof(Object).Assembly;
+            if (!engine && scene.FirstOrDefault(c => c.GetType() == t) is Component found) return found;
+            if (engine && t != typeof(GameObject) && t != typeof(Transform) && t != typeof(RectTransform) && holder().GetComponent(t) is Component own) return own;
             if (depth >= MaxDepth) return null;
             if (t.IsAbstract && !concrete.TryGetValue(t, out t)) return null;
             var go = new GameObject(name);
