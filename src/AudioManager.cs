@@ -387,7 +387,7 @@ public class AudioManager : MonoBehaviour
 		DontDestroyOnLoad (m_instance.gameObject);
 		ASs = new List<AudioSource> ();
         IndependentPlayers = new List<AudioSourcePlayer>();
-        highMusic = true;
+        ChangeVolumeMusic(true);
     }
 
 	void Start () {
@@ -415,6 +415,7 @@ public class AudioManager : MonoBehaviour
 				ASs [a].transform.SetParent (parent ?? transform);
 				ASs [a].transform.localPosition = Vector3.zero;
 				ASs [a].clip = clip;
+				ASs [a].volume = VolumeSFX;
 				ASs[a].Play ();
 				return ASs [a];
 			}
@@ -438,6 +439,7 @@ public class AudioManager : MonoBehaviour
 				ASs [a].transform.SetParent (parent ?? transform);
 				ASs [a].transform.localPosition = Vector3.zero;
 				ASs [a].clip = clip;
+				ASs [a].volume = 1;
 				ASs[a].PlayOneShot (clip, volume == 0 ?  VolumeSFX : volume * VolumeSFX);
 				if (musivVolDown && !checkingMusicVolDown)
 					StartCoroutine (ChangeMusicVolDownTemporary (clip.length));
@@ -477,7 +479,8 @@ public class AudioManager : MonoBehaviour
 				return ASs [a];
 			}
 		}
-		return null;
+		AddNew (true);
+		return PlayLoop (clip, volume, parent, name);
 	}
 
 	public void Stop(AudioClip clip){    
@@ -506,7 +509,7 @@ public class AudioManager : MonoBehaviour
         int previusIndex = musicIndex; 
         musicIndex = -1;
 		for (int a = 0 ; a < ASs.Count ; a++) {                       
-			if (!ASs [a].isPlaying && (string.Equals(ASs[a].name,"AS_Music"))) {
+			if (!ASs [a].isPlaying && a != previusIndex && (string.Equals(ASs[a].name,"AS_Music"))) {
 				ASs [a].spatialBlend = 0f;
                 ASs [a].transform.SetParent (transform);
 				ASs [a].transform.localPosition = Vector3.zero;
@@ -527,10 +530,9 @@ public class AudioManager : MonoBehaviour
 			newAs.transform.localPosition = Vector3.zero;
             newAs.clip = clip;
             newAs.loop = true;
-			newAs.volume = 1;
+			newAs.volume = volumeMusicNow;
             newAs.Play();            
 			currentMusicLength = newAs.clip.length;
-			ASs.Add (newAs);
             musicIndex = ASs.Count - 1;
         }       
         if(previusIndex > -1)
@@ -538,10 +540,11 @@ public class AudioManager : MonoBehaviour
             while (ASs[previusIndex].volume > 0.05f)
             {
                 ASs[previusIndex].volume = Mathf.Lerp(ASs[previusIndex].volume, 0, Time.unscaledDeltaTime * multiplyTransitionChangeMusicSpeed * speed);
-                ASs[musicIndex].volume = Mathf.Lerp(ASs[musicIndex].volume, 1, Time.unscaledDeltaTime * multiplyTransitionChangeMusicSpeed * speed * 2);
+                ASs[musicIndex].volume = Mathf.Lerp(ASs[musicIndex].volume, volumeMusicNow, Time.unscaledDeltaTime * multiplyTransitionChangeMusicSpeed * speed * 2);
                 yield return new WaitForEndOfFrame();
             }
             ASs[previusIndex].volume = 0;
+            ASs[musicIndex].volume = volumeMusicNow;
             ASs[previusIndex].loop = false;
             ASs[previusIndex].Stop();
         }
@@ -551,6 +554,8 @@ public class AudioManager : MonoBehaviour
         highMusic = high;
         multiplyTransitionChangeMusicSpeed = lerpSpeed;
         volumeMusicNow = highMusic ? VolumeMusic : VolumeMusic / 4;
+        if (musicIndex != -1)
+            ASs[musicIndex].volume = volumeMusicNow;
     }
 
     bool checkingMusicVolDown;
@@ -625,7 +630,7 @@ public class AudioManager : MonoBehaviour
 	public void SyncVolume(){
 
 		for (int a = 0 ; a < ASs.Count ; a++) {	
-			ASs [a].volume = DatabaseManager.Instance.settings.FXSoundVolume;
+			ASs [a].volume = a == musicIndex ? volumeMusicNow : DatabaseManager.Instance.settings.FXSoundVolume;
 		}
 
         for(int a = 0; a < IndependentPlayers.Count; a++)

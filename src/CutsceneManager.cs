@@ -76,6 +76,7 @@ public class CutsceneManager : MonoBehaviour
         else
         {
             animator = GetComponent<Animator>();
+            yield return null;
             animationDuration = animator.GetCurrentAnimatorClipInfo(0)[0].clip.length;
         }
 

@@ -91,7 +91,8 @@ public class MenuLocationController : MonoBehaviour
 
         for (int i = 0; i < cameras.Length; i++)
         {
-            if(audioListenrt == cameras[i].GetComponent<AudioListener>())
+            audioListenrt = cameras[i].GetComponent<AudioListener>();
+            if(audioListenrt)
             {
                 audioListenrt.enabled = false;
             }

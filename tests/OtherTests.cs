@@ -118,6 +118,38 @@ public class OtherTests : SceneTest
         Assert.Equal("Music_Fail", Music);
     }
 
+    static AudioSource MusicSource => AudioManager.Instance.GetComponentsInChildren<AudioSource>().Single(a => a.name == "AS_Music" && a.isPlaying);
+
+    [Fact]
+    public void MusicKeepsItsOwnVolumeIsDuckedAndPlaysOnAfterTheOtherSoundsStop()
+    {
+        AudioManager audio = AudioManager.Instance;
+        audio.SFX.PlayAlarmEndTime();
+        audio.VolumeSFX = 0.8f;
+        audio.VolumeMusic = 0.5f;
+        audio.StopAllLoop(true);
+        Assert.False(audio.SFX.AlarmEndTimeIsPlaying);
+        Assert.Equal(0.5f, MusicSource.volume);
+        audio.ChangeVolumeMusic(false);
+        Assert.Equal(0.125f, MusicSource.volume);
+        audio.StopAllSound();
+        audio.ChangeMusic(audio.Music.winState);
+        Run("wait 3");
+        Assert.Equal("Music_Win", Music);
+        Assert.Equal(0.125f, MusicSource.volume);
+    }
+
+    [Fact]
+    public void ALoopGetsASourceWhenNoneIsIdleAndAnEffectAfterALoudLoopPlaysAtTheEffectsVolume()
+    {
+        AudioManager audio = AudioManager.Instance;
+        AudioSource loop = audio.PlayLoop(audio.SFX.AlarmEndTime.audioClip, 0.5f);
+        audio.SFX.EndTime.PlayLoop(true);
+        Assert.True(audio.SFX.EndTime.isPLaying);
+        audio.StopLoop(loop);
+        Assert.Equal(1, audio.Play(audio.SFX.click[0].audioClip).volume);
+    }
+
     [Fact]
     public void TheMainMenusPlaceIsMadeWithTheCharacterAndItsCamerasCut()
     {
@@ -127,6 +159,7 @@ public class OtherTests : SceneTest
         for (int i = 0; i < 8; i++, Run("wait 0.25"))
             seen.Add(ActiveCamera(location));
         Assert.Equal(new[] { "Camera1", "Camera2" }, seen.OrderBy(c => c));
+        Assert.DoesNotContain(location.GetComponentsInChildren<AudioListener>(true), l => l.enabled);
         Run("tap UIManager.OpenSettingPage");
         Assert.False(location.gameObject.activeInHierarchy);
         Run("tap UIManager.BackPage");
