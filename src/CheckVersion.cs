@@ -18,7 +18,7 @@ public class CheckVersion : MonoBehaviour
     void Start()
     {
         string tempString = Application.version.Replace("f", "").Replace("a", "").Replace("b", "").Replace("p", "").Replace("v", "");
-        currentInstalledVersion = (float)double.Parse(tempString);
+        currentInstalledVersion = (float)double.Parse(tempString, System.Globalization.CultureInfo.InvariantCulture);
 
         forceUpdatePage.SetActive(false);
         normalUpdatePage.SetActive(false);
@@ -61,7 +61,7 @@ public class CheckVersion : MonoBehaviour
             string getNormalUpdate = GameAnalytics.GetRemoteConfigsValueAsString("NormalUpdate");
             if (!string.IsNullOrEmpty(getForceUpdate) && !string.IsNullOrEmpty(getNormalUpdate))
             {
-                DatabaseManager.Instance.version.SetVersion(float.Parse(getNormalUpdate), float.Parse(getForceUpdate));
+                DatabaseManager.Instance.version.SetVersion(float.Parse(getNormalUpdate, System.Globalization.CultureInfo.InvariantCulture), float.Parse(getForceUpdate, System.Globalization.CultureInfo.InvariantCulture));
                 Debug.Log("Version : " + getNormalUpdate + " : " + getForceUpdate);
             }
         }

@@ -200,7 +200,7 @@ public class DatabaseManager : MonoBehaviour
         {
             public override string KEY
             {
-                get { return base.KEY + "Coin_"; }
+                get { return base.KEY + "Gem_"; }
             }
 
             public void AddValue(int value, AnalyticsManager.ResourceItems ResourceItems,
@@ -230,7 +230,7 @@ public class DatabaseManager : MonoBehaviour
         }
 
         public CoinCurrency Coin;
-        public CoinCurrency Gem;
+        public GemCurrency Gem;
         public ScoreCrrency Score;
 
         [HideInInspector] public int currentLevel = 1;
@@ -293,6 +293,7 @@ public class DatabaseManager : MonoBehaviour
         public void Load()
         {
             Coin.Load();
+            Gem.Load();
             Score.Load();
             currentLevel = CurrentXPLevel();
         }
@@ -300,6 +301,7 @@ public class DatabaseManager : MonoBehaviour
         public void Save()
         {
             Coin.Save();
+            Gem.Save();
             Score.Save();
         }
     }
@@ -831,7 +833,7 @@ public class DatabaseManager : MonoBehaviour
             {
                 if (perkActives[i] != null && perkActives[i].typePerk == item[Index].typePerk)
                 {
-                    perkActives[i].ActiveThis = false;
+                    perkActives[i].ActiveThis = perkActives[i] == item[Index];
                     perkActives[i] = item[Index];
                     Save();
                     return;
@@ -1384,7 +1386,7 @@ public class DatabaseManager : MonoBehaviour
                 {
                     PlayerPrefsHelper.GetBool(String.Format(KEYBought, characterTypes[i].name),
                         ref characterTypes[i].bought);
-                    PlayerPrefsHelper.GetBool(String.Format(KEYBought, KEYlock), ref characterTypes[i].unlocked);
+                    PlayerPrefsHelper.GetBool(String.Format(KEYBought, characterTypes[i].name + KEYlock), ref characterTypes[i].unlocked);
                 }
 
                 PlayerPrefsHelper.GetInt(TypeIndexKEY, ref activeTypeIndex);
@@ -1397,7 +1399,7 @@ public class DatabaseManager : MonoBehaviour
                 {
                     PlayerPrefsHelper.SetBool(String.Format(KEYBought, characterTypes[i].name),
                         characterTypes[i].bought);
-                    PlayerPrefsHelper.SetBool(String.Format(KEYBought, KEYlock),
+                    PlayerPrefsHelper.SetBool(String.Format(KEYBought, characterTypes[i].name + KEYlock),
                         characterTypes[i].unlocked);
                 }
 
@@ -1690,12 +1692,12 @@ public class DatabaseManager : MonoBehaviour
 
         public bool CheckNormalUpdate()
         {
-            return (float.Parse(Application.version) >= normalUpdateVersion);
+            return (float.Parse(Application.version, System.Globalization.CultureInfo.InvariantCulture) >= normalUpdateVersion);
         }
 
         public bool CheckForceUpdate()
         {
-            return (float.Parse(Application.version) >= forceUpdateVersion);
+            return (float.Parse(Application.version, System.Globalization.CultureInfo.InvariantCulture) >= forceUpdateVersion);
         }
 
         public void Init()

@@ -80,6 +80,7 @@ public class Menu_Shop : MonoBehaviourUI
 
     public override void Show()
     {
+        bool opened = !show;
         base.Show();
         IAPManager.Instance.SkuCkeck(()=>
         {
@@ -104,8 +105,11 @@ public class Menu_Shop : MonoBehaviourUI
                 break;
         }
 
-        timeEnteredPage = Time.time;
-        AnalyticsManager.Instance.EventOpeningPage("Shop");
+        if (opened)
+        {
+            timeEnteredPage = Time.time;
+            AnalyticsManager.Instance.EventOpeningPage("Shop");
+        }
     }
     public override void Hide()
     {

@@ -215,6 +215,9 @@ public class PopUpController : MonoBehaviour
         { BlurScreenTexture = Camera.main.targetTexture; }
         BlurScreen.texture = BlurScreenTexture;
         popupRoot.localPosition = Vector3.zero;
+        Color BG = BcakgroundImage.color;
+        BG.a = .9f;
+        BcakgroundImage.color = BG;
 
         answerRoot.SetActive(true);
         okRoot.SetActive(false);
@@ -246,6 +249,9 @@ public class PopUpController : MonoBehaviour
         }
         BlurScreen.texture = BlurScreenTexture;
         popupRoot.localPosition = Vector3.zero;
+        Color BG = BcakgroundImage.color;
+        BG.a = .9f;
+        BcakgroundImage.color = BG;
         answerRoot.SetActive(false);
         okRoot.SetActive(true);
         AudioManager.Instance.SFX.PlayPopUpShow();

@@ -37,7 +37,7 @@ public class UIHelper : MonoBehaviour
         {
             text.font = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English ? m_instance.englishGeneralFont : bold ? m_instance.persianGeneralBoldFont : m_instance.persianGeneralFont;
             text.text = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English ? English : Farsi;
-            if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian)
+            if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian && m_instance.persianScaledTexts.Add(text))
             {
                 text.fontSize = (int) (text.fontSize * m_instance.persianFontScaleFactor);
             }
@@ -61,7 +61,7 @@ public class UIHelper : MonoBehaviour
         {
             text.font = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English ? m_instance.englishGeneralFont : bold ? m_instance.persianGeneralBoldFont : m_instance.persianGeneralFont;
             text.text = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English ? English : Farsi;
-            if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian)
+            if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian && m_instance.persianScaledTexts.Add(text))
             {
                 text.fontSize = (int) (text.fontSize * m_instance.persianFontScaleFactor);
             }
@@ -160,6 +160,8 @@ public class UIHelper : MonoBehaviour
     [SerializeField] MessageClass popUpDescription;
     [Space(10)]
     public float persianFontScaleFactor = 1;
+    // the texts already scaled by persianFontScaleFactor, so each is scaled once from its own size
+    readonly System.Collections.Generic.HashSet<Text> persianScaledTexts = new System.Collections.Generic.HashSet<Text>();
 
     void Awake()
     {
@@ -303,7 +305,7 @@ public class UIHelper : MonoBehaviour
     public void LanguageSetFont(Text text, bool bold = false)
     {
         text.font = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.English ? m_instance.englishGeneralFont : bold ? m_instance.persianGeneralBoldFont : m_instance.persianGeneralFont;
-        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian)
+        if (DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian && m_instance.persianScaledTexts.Add(text))
         {
             text.fontSize = (int) (text.fontSize * m_instance.persianFontScaleFactor);
         }

@@ -269,7 +269,7 @@ public class Menu_Map : MonoBehaviourUI {
 		}
 
 		buttonGotoArmor.gameObject.SetActive (!databaseManager.Chapters.ChapterStarLock ());
-		buttonGotoArmor.gameObject.SetActive (databaseManager.Chapters.LastChapterDone ());
+		buttonGotoArmor.gameObject.SetActive (!databaseManager.Chapters.ChapterStarLock () && databaseManager.Chapters.LastChapterDone ());
 		// MapBackground
 		offsetBackAnim = Random.RandomRange (0, 360);
 

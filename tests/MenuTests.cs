@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -40,10 +41,12 @@ public class MenuTests : SceneTest
     {
         Run("tap UIManager.OpenPageSecGunShop", "tap Menu_GunShop.BtnNextGun", "tap Menu_GunShop.BtnBuyGun", Yes,
             "tap UIManager.OpenSettingPage", "slide sliderMusic 0.5", "click Menu_Setting/buttonBackPage");
+        Data.CurrencyProfile.Gem.AddValue(7);
         Saved(("C1_L1_Star", 11));
         Run("tap UIManager.OpenPageArmory");
         Shows("Menu_Header/TxtCoin: 200", "Menu_Header/TxtStar: 2", "Menu_Armory/TxtSecGunName: Beretta");
         Assert.Equal(0.5f, Data.settings.MusicVolume);
+        Assert.Equal(7, Data.CurrencyProfile.Gem.Value);
     }
 
     [Fact]
@@ -192,10 +195,29 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
+    public void PersianTextsAreScaledOnceHoweverOftenTheyAreShown()
+    {
+        Data.settings.language = DatabaseManager.Settings.Language.Persian;
+        UIHelper.Instance.persianFontScaleFactor = 1.5f;
+        Run("tap UIManager.OpenPageArmory", "tap UIManager.BackPage", "tap UIManager.OpenPageArmory", "tap UIManager.OpenPerkPage", "click Hint/Close");
+        Assert.Equal(21, Menu_Armory.Instance.GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "TxtSecGunUpgradeLevel").fontSize);
+        Assert.Equal(21, TutorialManager.Instance.GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "Text").fontSize);
+    }
+
+    [Fact]
     public void SavedForceVersionShowsItsPage()
     {
         PlayerPrefs.SetFloat("VersionForceUpdate", 2f);
-        Restart();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device whose decimal separator is a comma
+        try
+        {
+            Restart();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Shows("CheckVersion/forceUpdatePage/Text");
         Assert.Contains("OpenURL https://cafebazaar.ir/app/" + Application.identifier, Run("click CheckVersion/downloadUpdateBtn"));
         Assert.Contains("no Button named CheckVersion/backBtn", Run("click CheckVersion/backBtn"));
@@ -274,6 +296,8 @@ public class MenuTests : SceneTest
         string configs = Path.GetTempFileName();
         File.WriteAllText(configs, "{\"ForceUpdate\": \"0.5\", \"NormalUpdate\": \"1.5\"}");
         Environment.SetEnvironmentVariable("GAMEANALYTICS_REMOTE_CONFIGS", configs);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
             Restart();
@@ -281,6 +305,7 @@ public class MenuTests : SceneTest
         finally
         {
             Environment.SetEnvironmentVariable("GAMEANALYTICS_REMOTE_CONFIGS", null);
+            CultureInfo.CurrentCulture = culture;
         }
         Shows("CheckVersion/normalUpdatePage/Text");
         Run("click CheckVersion/backBtn");
