@@ -241,7 +241,7 @@ public class CameraController : MonoBehaviour
 
         if (FoundAutoTarget)
         {
-            if (cloasetAngle < (cloasetEnemy.enemyType == HealthController.EnemyType.Helicoopter || cloasetEnemy.enemyType == HealthController.EnemyType.VehicleEnemy ? 10 : 2))
+            if (EnemyAngle < (cloasetEnemy.enemyType == HealthController.EnemyType.Helicoopter || cloasetEnemy.enemyType == HealthController.EnemyType.VehicleEnemy ? 10 : 2))
             {
                 aimOnTarget = true;
                 snapFacotrAuto = Mathf.Max(snapFacotrAuto, 0.8f);

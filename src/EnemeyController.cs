@@ -87,7 +87,7 @@ public class EnemeyController : MonoBehaviour
                 return;
             }
 
-            if (Dialdogs.Length != 0)
+            if (dialogue)
                 audioSource.PlayOneShot(dialogue);
             instance.SendDialogueState(dialogue.length);
         }
@@ -151,7 +151,7 @@ public class EnemeyController : MonoBehaviour
     {
         set
         {
-            if (AILevel > 0)
+            if (AILevel == 0)
             {
                 AILevel = value;
             }
@@ -358,16 +358,16 @@ public class EnemeyController : MonoBehaviour
             {
                 if (SecondaryGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.HandGun)
                 {
-                    MainGun.ShootRate = 2 - ((float)AILevel / 6.5f);
-                    MainGun.ShootingTime = 2 + ((float)AILevel / 3f);
-                    MainGun.ShootPower = 5 + (AILevel * BaseTimeThrowGrenade / 10f);
+                    SecondaryGun.ShootRate = 2 - ((float)AILevel / 6.5f);
+                    SecondaryGun.ShootingTime = 2 + ((float)AILevel / 3f);
+                    SecondaryGun.ShootPower = 5 + (AILevel * BaseTimeThrowGrenade / 10f);
                 }
 
                 else if (SecondaryGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
                 {
-                    MainGun.ShootRate = 0.5f - ((float)AILevel / 25f); //From 0.5 - 0.1  
-                    MainGun.ShootingTime = 1 + ((float)AILevel / 5f); //From 1 - 3
-                    MainGun.ShootPower = 1 + ((float)AILevel / 2.5f); // From 1 - 5
+                    SecondaryGun.ShootRate = 0.5f - ((float)AILevel / 25f); //From 0.5 - 0.1  
+                    SecondaryGun.ShootingTime = 1 + ((float)AILevel / 5f); //From 1 - 3
+                    SecondaryGun.ShootPower = 1 + ((float)AILevel / 2.5f); // From 1 - 5
                 }
             }
 

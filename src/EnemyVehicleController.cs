@@ -113,7 +113,6 @@ public class EnemyVehicleController : MonoBehaviour
     health = GetComponent<HealthController>();
     health.type = HealthController.Type.Enemy;
     health.deathDelegate += SetDead;
-    ShootTime = Random.Range(MinMaxShootingTime.x, MinMaxShootingTime.y);
     CollingTime = Random.Range(MinMaxCollingTime.x, MinMaxCollingTime.y);
     AmingTime = Random.Range(MinMaxStartAming.x, MinMaxStartAming.y);
 
@@ -180,6 +179,7 @@ public class EnemyVehicleController : MonoBehaviour
       }
 
     }
+    ShootTime = Random.Range(MinMaxShootingTime.x, MinMaxShootingTime.y);
 
     carLerpMoveSpeed = IntroSpeedMove;
     CarLerpRotateSpeed = 1f;
@@ -303,7 +303,7 @@ public class EnemyVehicleController : MonoBehaviour
     }
     else
     {
-      float aiLevelFloat = (1 + AILevel / 10);
+      float aiLevelFloat = (1 + AILevel / 10f);
       if (playerManager.CoverInChanging == false)
         positionTarget = PlayerTr.position + PlayerTr.forward * HelicopterDisOfPlayer + Vector3.up * Helicopterheight + new Vector3(Suspension * aiLevelFloat * Mathf.Sin(Time.time * Ferequency * aiLevelFloat), (Suspension / 10) * Mathf.Cos(Time.time * Ferequency * aiLevelFloat + Suspension * 17), (Suspension / 4) * Mathf.Sin(Time.time * Ferequency * aiLevelFloat * 0.5f));
 
@@ -423,7 +423,7 @@ public class EnemyVehicleController : MonoBehaviour
     }
     if (ShootTargetDead && ShootSomthing == false)
     {
-      firePoint.localEulerAngles += Random.value > 0.5f ? Vector3.up * 2 : Vector3.up * 2;
+      firePoint.localEulerAngles += Random.value > 0.5f ? Vector3.up * 2 : Vector3.down * 2;
     }
 
 

@@ -262,7 +262,7 @@ public class FXManager : MonoBehaviour
         {
             if (!list[i].gameObject.activeSelf)
             {
-                return new PartiVFXStruct() { particle = list[i], audios = parti.audios };
+                return new PartiVFXStruct() { particle = list[i], audios = parti.audios, defaultEmit = (int)parti.particle.emissionRate };
             }
         }
 
@@ -273,7 +273,7 @@ public class FXManager : MonoBehaviour
         parti.defaultEmit = (int)parti.particle.emissionRate;
         list.Add(splashParticleSystem);
 
-        return new PartiVFXStruct() { particle = splashParticleSystem, audios = parti.audios };
+        return new PartiVFXStruct() { particle = splashParticleSystem, audios = parti.audios, defaultEmit = parti.defaultEmit };
     }
 
 
@@ -311,7 +311,7 @@ public class FXManager : MonoBehaviour
                 else
                     explosionObject2.Init(explosionDamage[0]);
 
-                yield return new WaitWhile(() => explosionObject1.exploding);
+                yield return new WaitWhile(() => explosionObject1.exploding && explosionObject2.exploding);
 
                 explosionDamage.Remove(explosionDamage[0]);
             }
@@ -363,7 +363,10 @@ public class FXManager : MonoBehaviour
                     new Vector3((float)Rndx, (float)0, (float)Rndz);
 
                 if (Vector3.Distance(playerPos, missleCurrentPos) < 10.0f)
+                {
+                    yield return new WaitForEndOfFrame();
                     continue;
+                }
 
                 missleCurrentPos = MissleCollisonPoint(missleCurrentPos);
 

@@ -201,7 +201,7 @@ public class GunController : MonoBehaviour
 
   public void ReloadPlaySFX()
   {
-    if (AllBullets >= MagazineSize)
+    if (AllBullets > 0)
       AudioSc.PlayOneShot(ReloadSFX);
   }
 

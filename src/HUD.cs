@@ -117,6 +117,7 @@ public class HUD : MonoBehaviour
         enemyShootDirection.Init();
         targetHealthbar.Init();
         FristTimerColor = TxtTimer.color;
+        FristTimeBackgroundColor = TimeBackground.color;
         ReloadButtonAlarm(false);
         HealthButtonAlarm(false);
     }
@@ -585,7 +586,7 @@ public class HUD : MonoBehaviour
 
     public void AlterTimeEnd(float timer)
     {
-        StartCoroutine(AlterTimeEndAnimate(timer));
+        alterTimeEndAnimate = StartCoroutine(AlterTimeEndAnimate(timer));
         TimeBackground.color = AlterTimerColor;
         AudioManager.Instance.SFX.PlayAlarmEndTime();
     }
@@ -594,8 +595,8 @@ public class HUD : MonoBehaviour
     {
         TxtTimer.transform.localScale = Vector3.one;
         TxtTimer.color = FristTimerColor;
-        TimeBackground.color = FristTimerColor;
-        StopAllCoroutines();
+        TimeBackground.color = FristTimeBackgroundColor;
+        if (alterTimeEndAnimate != null) StopCoroutine(alterTimeEndAnimate);
     }
 
     IEnumerator AlterTimeEndAnimate(float timer)
@@ -610,12 +611,13 @@ public class HUD : MonoBehaviour
         }
     }
 
-    Color FristTimerColor;
+    Color FristTimerColor, FristTimeBackgroundColor;
+    Coroutine alterTimeEndAnimate;
     public void EndTime()
     {
         TxtTimer.transform.localScale = new Vector3(1, 1, 1);
         TxtTimer.color = FristTimerColor;
-        TimeBackground.color = FristTimerColor;
+        TimeBackground.color = FristTimeBackgroundColor;
         AudioManager.Instance.SFX.PlayEndTime();
     }
 
@@ -688,7 +690,7 @@ public class HUD : MonoBehaviour
                     animatorHit = ImageHit.gameObject.GetComponent<Animator>();
                     animatorMiss = ImageMiss.gameObject.GetComponent<Animator>();
                 }
-                else if (Hitted)
+                if (Hitted)
                 {
                     animatorHit.SetTrigger("Restart");
                 }

@@ -527,7 +527,7 @@ public class HealthController : MonoBehaviour
         {
             if (originalObject && destroyOriginalByDead)
             {
-                if (originalObject == gameObject)
+                if (originalObject != gameObject)
                 {
                     originalObject.SetActive(false);
                 }

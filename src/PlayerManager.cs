@@ -631,8 +631,8 @@ public class PlayerManager : MonoBehaviour
                 }
                 else if (item.typePerk == DatabaseManager.Perk.TypePerk.Magzine)
                 {
-                    Gun.MagazineSize *= item.Power / 100;
-                    MachineGun.MagazineSize *= item.Power / 100;
+                    Gun.MagazineSize = Gun.MagazineSize * item.Power / 100;
+                    MachineGun.MagazineSize = MachineGun.MagazineSize * item.Power / 100;
                 }
                 else if (item.typePerk == DatabaseManager.Perk.TypePerk.Scope)
                 {

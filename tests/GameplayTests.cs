@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,12 +18,15 @@ public class GameplayTests : SceneTest
             Assert.Contains(part, screen);
     }
 
+    System.Action setUp = () => { }; // what a case sets in the loaded data before its level starts
+
     // A returning player (a new one gets the tutorial first) opens the map of a mode and plays its level.
     void Play(string map = "tap UIManager.OpenPageMapMisson", params (string key, int value)[] saved)
     {
         foreach (var (key, value) in saved)
             PlayerPrefs.SetInt(key, value);
         Restart();
+        setUp();
         Run(map, "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame", "wait 2");
     }
 
@@ -39,6 +43,7 @@ public class GameplayTests : SceneTest
     public void ALevelStartsAtTheFirstCoverWithTheChosenGear()
     {
         Restart();
+        Data.perk.item[3].Power = 50; // a magazine perk below a double
         Run("tap UIManager.OpenPerkPage", "tap Menu_Perk.BtnSelectPerk 3", "tap PopUpController.Answer true",
             "tap UIManager.OpenPageMapMisson", "tap Menu_Map.SelectLevel 0", "tap UIManager.OpenPageArmory", "tap UIManager.BtnStartGame");
         Shows("page: HUD", "HUD/TxtAllBullets: 240", "HUD/TxtTimer: 02:30", "HUD/levelTitle: Docks");
@@ -46,7 +51,7 @@ public class GameplayTests : SceneTest
         Assert.Equal(Level.transform.Find("PlayerCover1").position, Player.transform.position);
         Assert.Equal("Soldier(Clone)", Player.controller.CharacterObject.name);
         Assert.Equal(("Colt(Clone)", "Uzi(Clone)"), (Player.Gun.name, Player.MachineGun.name));
-        Assert.Equal(60, Player.MachineGun.MagazineSize);
+        Assert.Equal(15, Player.MachineGun.MagazineSize);
         Run("wait 2");
         Assert.True(Player.StartGame && CameraController.Instance.gameObject.activeSelf);
         Shows("HUD/TxtTimer: 02:2");
@@ -134,11 +139,27 @@ public class GameplayTests : SceneTest
     [Fact]
     public void TheCarInLighthouseShootsThePlayer()
     {
+        setUp = () => Resources.Load<GameObject>("Levels/C1_L3").GetComponentInChildren<EnemyVehicleController>(true).MinMaxShootingTime = new Vector2(); // its AI level gives its bursts
         Play("tap UIManager.OpenPageMapMisson", ("C1_L1_Star", 111), ("C1_L2_Star", 11));
         Shows("HUD/levelTitle: Lighthouse");
         EnemyVehicleController car = Level.Enemies.specialEnemies.Single();
         Assert.True(Until(() => car.TargetHealth == Player.health, 30));
         Assert.True(Player.health.Health < 100);
+    }
+
+    [Fact]
+    public void AnEndlessEnemyLeftAtLevelZeroTakesTheWavesLevelForBothItsGuns()
+    {
+        EnemeyController prefab = null;
+        setUp = () =>
+        {
+            prefab = Resources.Load<GameObject>("Levels/C1_Endless").GetComponentInChildren<EnemeyController>(true);
+            typeof(EnemeyController).GetField("AILevel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(prefab, 0);
+            prefab.SecondaryGun = new EnemeyController.Gun { GunPrefabs = new[] { Resources.Load<GameObject>("Guns/AK47") } };
+        };
+        Play("tap UIManager.OpenPageMapEndLess", ("C1_L1_Star", 111), ("C1_L2_Star", 11));
+        EnemeyController enemy = Level.Enemies.enemies.Single(e => e.name == prefab.name);
+        Assert.Equal((2 - 2 / 6.5f, 0.5f - 2 / 25f), (enemy.MainGun.ShootRate, enemy.SecondaryGun.ShootRate)); // wave 1's AI level 2: its Colt, its AK47
     }
 
     [Fact]
