@@ -53,7 +53,7 @@ public class Sample_GunShop: MonoBehaviour
                 return;
             }
             activeItems = 0;
-            indexSelected = DatabaseManager.Instance.HandGunsProfile.Index;
+            indexSelected = gunItem.Index;
             ChangeSelectedItem(indexSelected);
             for (int i = 0; i < Items.Length; i++)
             {
@@ -75,7 +75,7 @@ public class Sample_GunShop: MonoBehaviour
                             }
                         },
                         indexSelected == i,
-                        gunItem.Items[i].unlocked
+                        !gunItem.Items[i].unlockedItem
                         );
 
                     activeItems++;
@@ -108,6 +108,7 @@ public class Sample_GunShop: MonoBehaviour
         }
         public void ChangeSelectedItem(int newIndex)
         {
+            Items[indexSelected].UnSelect();
             indexSelected = newIndex;
             Items[indexSelected].Select();
         }

@@ -211,38 +211,38 @@ public class Tween : MonoBehaviour {
     IEnumerator RotateToLerp(Transform tr, Vector3 target, float moveSpeed, bool scaledTime) {
         do {
 
-            tr.eulerAngles = Vector3.Lerp(tr.eulerAngles, target, moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
+            tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.Euler(target), moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
             yield return null;
         }
-        while (Vector3.Distance(tr.eulerAngles, target) >= 0.01f);
+        while (Quaternion.Angle(tr.rotation, Quaternion.Euler(target)) >= 0.01f);
         tr.eulerAngles = target;
     }
 
     IEnumerator RotateToLerpLocal(Transform tr, Vector3 target, float moveSpeed, bool scaledTime) {
         do {
-            tr.localEulerAngles = Vector3.Lerp(tr.localEulerAngles, target, moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
+            tr.localRotation = Quaternion.Lerp(tr.localRotation, Quaternion.Euler(target), moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
             yield return null;
         }
-        while (Vector3.Distance(tr.localEulerAngles, target) >= 0.01f);
+        while (Quaternion.Angle(tr.localRotation, Quaternion.Euler(target)) >= 0.01f);
         tr.localEulerAngles = target;
     }
 
     IEnumerator RotateTowards(Transform tr, Vector3 target, float moveSpeed, bool scaledTime) {
         do {
 
-            tr.eulerAngles = Vector3.MoveTowards(tr.eulerAngles, target,moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
+            tr.rotation = Quaternion.RotateTowards(tr.rotation, Quaternion.Euler(target),moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
             yield return null;
 
-        } while (Vector3.Distance(tr.eulerAngles, target) != 0);
+        } while (Quaternion.Angle(tr.rotation, Quaternion.Euler(target)) != 0);
     }
 
     IEnumerator RotateTowardsLocal(Transform tr, Vector3 target, float moveSpeed, bool scaledTime) {
         do {
 
-            tr.localEulerAngles = Vector3.MoveTowards(tr.localEulerAngles, target, moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
+            tr.localRotation = Quaternion.RotateTowards(tr.localRotation, Quaternion.Euler(target), moveSpeed * (scaledTime ? Time.deltaTime : Time.unscaledDeltaTime));
             yield return null;
 
-        } while (Vector3.Distance(tr.localEulerAngles, target) != 0);
+        } while (Quaternion.Angle(tr.localRotation, Quaternion.Euler(target)) != 0);
     }
     
     #endregion
@@ -682,6 +682,6 @@ public class Tween : MonoBehaviour {
     }
 
     float SetFloat(float start, float target, float step) {
-        return (target - start) * step + start;
+        return (target - start) * Mathf.Clamp01(step) + start;
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -144,6 +145,12 @@ public class OtherTests : SceneTest
         Tween.ChangeAlpha(thing.GetComponent<Image>(), 0, 1);
         Tween.SliderValueLerp(thing.GetComponent<Slider>(), 0.8f, 1);
         Tween.LerpVolume(thing.GetComponent<AudioSource>(), 0.3f, 1);
+        Transform[] turned = { new GameObject().transform, new GameObject().transform, new GameObject().transform };
+        Tween.RotateTo(turned[0], new Vector3(0, -30, 0), 10);
+        Tween.RotateTo(turned[1], new Vector3(0, -30, 0), 90, false);
+        Tween.RotateTo(turned[2], new Vector3(0, -30, 0), 90, false, false);
+        Material blend = new Material("Blend");
+        Tween.BlendMaterilaColorLerpTo(blend, 1, 0.01f);
         Frames.Run(0.5f);
         Assert.InRange(thing.GetComponent<Slider>().value, 0.3f, 0.5f);
         Frames.Run(0.55f);
@@ -151,6 +158,8 @@ public class OtherTests : SceneTest
         Assert.Equal(0, thing.GetComponent<Image>().color.a);
         Assert.Equal(0.8f, thing.GetComponent<Slider>().value);
         Assert.Equal(0.3f, thing.GetComponent<AudioSource>().volume);
+        Assert.All(turned, t => Assert.Equal(0, Quaternion.Angle(t.rotation, Quaternion.Euler(0, -30, 0))));
+        Assert.Equal(1, blend.GetFloat("_Blend"));
     }
 
     [Fact]
@@ -197,5 +206,23 @@ public class OtherTests : SceneTest
         Transform character = PlayerManager.Instance.controller.CharacterObject.transform, car = LevelManager.Instance.transform.Find("Car");
         Assert.Equal(character.Find("RightHandPos").position, character.GetComponent<Animator>().GetIKPosition(AvatarIKGoal.RightHand));
         Assert.Same(car.GetComponent<MeshRenderer>().material, car.Find("Turret").GetComponent<MeshRenderer>().material);
+    }
+
+    [Fact]
+    public void TheSampleGunShopSelectsTheProfilesGunAloneAndLocksTheLockedOnes()
+    {
+        Run("tap UIManager.OpenPageSecGunShop", "tap Menu_GunShop.BtnNextGun", "tap Menu_GunShop.BtnBuyGun", "tap PopUpController.Answer true");
+        GameObject item = SceneHelper.Add("Item", typeof(RectTransform), typeof(Animator), typeof(Sample_ItemInGunShop)), list = SceneHelper.Add("List", typeof(RectTransform));
+        SceneHelper.Load();
+        var shop = new Sample_GunShop.ShopItemsDataClass();
+        foreach (var (field, value) in new (string, object)[] { ("itemPrefab", item), ("itemParent", list.transform) })
+            typeof(Sample_GunShop.ShopItemsDataClass).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shop, value);
+        shop.Init();
+        shop.Set(DatabaseManager.Instance.MachinGunsProfile);
+        Assert.Equal(new[] { "Show", "HideBuy", "HideBuy" }, shop.Items.Take(3).Select(i => i.GetComponent<Animator>().LastState()));
+        Assert.Equal(new[] { false, false, true }, shop.Items.Take(3).Select(i => i.transform.Find("lockRoot").gameObject.activeSelf));
+        shop.Set(DatabaseManager.Instance.HandGunsProfile);
+        Run("click Item(Clone)0/btn");
+        Assert.Equal(new[] { "Show", "Hide" }, shop.Items.Take(2).Select(i => i.GetComponent<Animator>().LastState()));
     }
 }
