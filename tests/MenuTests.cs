@@ -204,12 +204,11 @@ public class MenuTests : SceneTest
         Assert.Equal(21, TutorialManager.Instance.GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "Text").fontSize);
     }
 
-    [Fact]
-    public void SavedForceVersionShowsItsPage()
+    // Starts again on a device whose decimal separator is a comma.
+    void RestartOnACommaDecimalDevice()
     {
-        PlayerPrefs.SetFloat("VersionForceUpdate", 2f);
         CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a device whose decimal separator is a comma
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
             Restart();
@@ -218,6 +217,13 @@ public class MenuTests : SceneTest
         {
             CultureInfo.CurrentCulture = culture;
         }
+    }
+
+    [Fact]
+    public void SavedForceVersionShowsItsPage()
+    {
+        PlayerPrefs.SetFloat("VersionForceUpdate", 2f);
+        RestartOnACommaDecimalDevice();
         Shows("CheckVersion/forceUpdatePage/Text");
         Assert.Contains("OpenURL https://cafebazaar.ir/app/" + Application.identifier, Run("click CheckVersion/downloadUpdateBtn"));
         Assert.Contains("no Button named CheckVersion/backBtn", Run("click CheckVersion/backBtn"));
@@ -296,16 +302,13 @@ public class MenuTests : SceneTest
         string configs = Path.GetTempFileName();
         File.WriteAllText(configs, "{\"ForceUpdate\": \"0.5\", \"NormalUpdate\": \"1.5\"}");
         Environment.SetEnvironmentVariable("GAMEANALYTICS_REMOTE_CONFIGS", configs);
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
-            Restart();
+            RestartOnACommaDecimalDevice();
         }
         finally
         {
             Environment.SetEnvironmentVariable("GAMEANALYTICS_REMOTE_CONFIGS", null);
-            CultureInfo.CurrentCulture = culture;
         }
         Shows("CheckVersion/normalUpdatePage/Text");
         Run("click CheckVersion/backBtn");
