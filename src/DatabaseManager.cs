@@ -1162,8 +1162,7 @@ public class DatabaseManager : MonoBehaviour
                 GetUnSortedAllGunsNamePlay[i] = Items[i].name;
             }
 
-            List<ItemClass> sorted = Items.OrderBy(x => x.Order).ToList();
-            SortItems = sorted;
+            SortItems = Items.OrderBy(x => x.Order).ToList();
             for (int i = 0; i < SortItems.Count; i++)
             {
                 Items[i] = SortItems[i];
@@ -1445,8 +1444,7 @@ public class DatabaseManager : MonoBehaviour
 
         private void SortList()
         {
-            var sorted = characterItems.OrderBy(x => x.Order).ToList();
-            SortItems = sorted;
+            SortItems = characterItems.OrderBy(x => x.Order).ToList();
             for (int i = 0; i < SortItems.Count; i++)
             {
                 characterItems[i] = SortItems[i];
@@ -2416,8 +2414,7 @@ public class DatabaseManager : MonoBehaviour
             {
                 for (int j = 0; j < Items[i].Levels.Length; j++)
                 {
-                    int temp = PlayerPrefs.GetInt(Items[i].Levels[j].KeyStar, 0);
-                    Items[i].Levels[j].Stars.Load(temp);
+                    Items[i].Levels[j].Stars.Load(PlayerPrefs.GetInt(Items[i].Levels[j].KeyStar, 0));
                     Items[i].Levels[j].FinishedRound =
                         PlayerPrefs.GetInt(Items[i].Levels[j].KeyFinishedRound, 0);
                 }
