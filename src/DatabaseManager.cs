@@ -282,7 +282,7 @@ public class DatabaseManager : MonoBehaviour
                 }
             }
 
-            return 1 - (float)(currentEnd - StarsScore) / (float)(currentEnd - currentStart);
+            return 1 - (float)(currentEnd - StarsScore) / (currentEnd - currentStart);
         }
 
         public void Init()
