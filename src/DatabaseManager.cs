@@ -794,23 +794,23 @@ public class DatabaseManager : MonoBehaviour
 
         public void Save()
         {
-            foreach (var item in item)
+            foreach (var perkItem in item)
             {
-                item.Save();
+                perkItem.Save();
             }
         }
 
 
         public void Load()
         {
-            int tempK = 0;
+            int activeCount = 0;
             for (int i = 0; i < this.item.Length; i++)
             {
                 this.item[i].Load();
                 if (this.item[i].ActiveThis)
                 {
-                    perkActives[tempK] = this.item[i];
-                    tempK++;
+                    perkActives[activeCount] = this.item[i];
+                    activeCount++;
                 }
             }
         }
@@ -868,18 +868,18 @@ public class DatabaseManager : MonoBehaviour
                 return;
             }
 
-            Item[] temp = new Item[perkActives.Length];
-            int tempindx = 0;
+            Item[] sorted = new Item[perkActives.Length];
+            int sortedCount = 0;
             for (int i = 0; i < perkActives.Length; i++)
             {
                 if (perkActives[i] != null && !String.IsNullOrEmpty(perkActives[i].Name))
                 {
-                    temp[tempindx] = perkActives[i];
-                    tempindx++;
+                    sorted[sortedCount] = perkActives[i];
+                    sortedCount++;
                 }
             }
 
-            perkActives = temp;
+            perkActives = sorted;
         }
     }
 
@@ -1261,9 +1261,9 @@ public class DatabaseManager : MonoBehaviour
             return Items[GetCurrentGun].Item();
         }
 
-        public void SetGunParametrs(GameObject setGunParamert)
+        public void SetGunParametrs(GameObject gunObject)
         {
-            GunController tempController = setGunParamert.GetComponent<GunController>();
+            GunController tempController = gunObject.GetComponent<GunController>();
             tempController.ShootingSpeedRate = Items[Index].SpeedShot;
             tempController.MagazineSize = (int)Items[Index].MagazineSize;
             tempController.Power = Items[Index].BulletPower * ABtestGunpowerFactor;
@@ -1940,9 +1940,9 @@ public class DatabaseManager : MonoBehaviour
                         return output;
                     }
 
-                    public void Load(int keyTemp)
+                    public void Load(int starsValue)
                     {
-                        string tempData = keyTemp.ToString();
+                        string tempData = starsValue.ToString();
                         for (int i = 0; i < targets.Length; i++)
                         {
                             if (i < tempData.Length)
@@ -2264,24 +2264,24 @@ public class DatabaseManager : MonoBehaviour
             }
         }
 
-        public void SelectChapter(int typeIndexChapters)
+        public void SelectChapter(int chapterIndex)
         {
-            if (instance.settings.testMode == false && typeIndexChapters > 0)
+            if (instance.settings.testMode == false && chapterIndex > 0)
             {
-                if (instance.CurrencyProfile.StarsScore < Items[typeIndexChapters].neededStars ||
-                    !Items[typeIndexChapters - 1].Levels[Items[typeIndexChapters - 1].Levels.Length - 1].Done)
+                if (instance.CurrencyProfile.StarsScore < Items[chapterIndex].neededStars ||
+                    !Items[chapterIndex - 1].Levels[Items[chapterIndex - 1].Levels.Length - 1].Done)
                 {
                     return;
                 }
             }
 
-            currentChapterIndex = typeIndexChapters;
+            currentChapterIndex = chapterIndex;
         }
 
 
-        public void SelectLevel(int typeIndexlevel)
+        public void SelectLevel(int levelIndex)
         {
-            if (Items[currentChapterIndex].Levels[typeIndexlevel].LockLevel)
+            if (Items[currentChapterIndex].Levels[levelIndex].LockLevel)
             {
                 if (!Instance.settings.testMode)
                 {
@@ -2298,7 +2298,7 @@ public class DatabaseManager : MonoBehaviour
                 }
             }
 
-            currentLevelIndex = typeIndexlevel;
+            currentLevelIndex = levelIndex;
         }
 
         public void UnloadAssets()
@@ -2385,17 +2385,17 @@ public class DatabaseManager : MonoBehaviour
 
         public void Save()
         {
-            int keyTemp = 0;
+            int starsValue = 0;
             string key = Items[currentChapterIndex].Levels[currentLevelIndex].KeyStar;
             for (int i = 0; i < Items[currentChapterIndex].Levels[currentLevelIndex].Stars.targets.Length; i++)
             {
                 bool result = Items[currentChapterIndex].Levels[currentLevelIndex].Stars.targets[i].done;
-                keyTemp += (int)Mathf.Pow(10, i) * (result ? 1 : 0);
+                starsValue += (int)Mathf.Pow(10, i) * (result ? 1 : 0);
                 PlayerPrefs.SetInt(Items[currentChapterIndex].Levels[currentLevelIndex].KeyFinishedRound,
                     Items[currentChapterIndex].Levels[currentLevelIndex].FinishedRound);
             }
 
-            PlayerPrefs.SetInt(key, keyTemp);
+            PlayerPrefs.SetInt(key, starsValue);
         }
 
         public void SaveWave(int record)
