@@ -257,7 +257,7 @@ public class EnemeyController : MonoBehaviour
     const int distZombieNear = 10;
     private float distZombieFromPlayer;
     private float distZombieFactor;
-    private float ShotAccuracy { get { return ((float)AILevel * 0.1f) - (playerManager.CoverInChanging ? playerManager.characterSpeedFactor / 2 : 0); } }
+    private float ShotAccuracy { get { return (AILevel * 0.1f) - (playerManager.CoverInChanging ? playerManager.characterSpeedFactor / 2 : 0); } }
     private Transform selectRandShootPoint;
 
     public bool Eating;
@@ -341,16 +341,16 @@ public class EnemeyController : MonoBehaviour
             {
                 if (MainGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.HandGun)
                 {
-                    MainGun.ShootRate = 2 - ((float)AILevel / 6.5f);
-                    MainGun.ShootingTime = 2 + ((float)AILevel / 3f);
+                    MainGun.ShootRate = 2 - (AILevel / 6.5f);
+                    MainGun.ShootingTime = 2 + (AILevel / 3f);
                     MainGun.ShootPower = 5 + (AILevel * BaseTimeThrowGrenade / 10f);
                 }
 
                 else if (MainGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
                 {
-                    MainGun.ShootRate = 0.5f - ((float)AILevel / 25f); //From 0.5 - 0.1  
-                    MainGun.ShootingTime = 1 + ((float)AILevel / 5f); //From 1 - 3
-                    MainGun.ShootPower = 1 + ((float)AILevel / 2.5f); // From 1 - 5
+                    MainGun.ShootRate = 0.5f - (AILevel / 25f); //From 0.5 - 0.1  
+                    MainGun.ShootingTime = 1 + (AILevel / 5f); //From 1 - 3
+                    MainGun.ShootPower = 1 + (AILevel / 2.5f); // From 1 - 5
                 }
             }
 
@@ -358,16 +358,16 @@ public class EnemeyController : MonoBehaviour
             {
                 if (SecondaryGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.HandGun)
                 {
-                    SecondaryGun.ShootRate = 2 - ((float)AILevel / 6.5f);
-                    SecondaryGun.ShootingTime = 2 + ((float)AILevel / 3f);
+                    SecondaryGun.ShootRate = 2 - (AILevel / 6.5f);
+                    SecondaryGun.ShootingTime = 2 + (AILevel / 3f);
                     SecondaryGun.ShootPower = 5 + (AILevel * BaseTimeThrowGrenade / 10f);
                 }
 
                 else if (SecondaryGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
                 {
-                    SecondaryGun.ShootRate = 0.5f - ((float)AILevel / 25f); //From 0.5 - 0.1  
-                    SecondaryGun.ShootingTime = 1 + ((float)AILevel / 5f); //From 1 - 3
-                    SecondaryGun.ShootPower = 1 + ((float)AILevel / 2.5f); // From 1 - 5
+                    SecondaryGun.ShootRate = 0.5f - (AILevel / 25f); //From 0.5 - 0.1  
+                    SecondaryGun.ShootingTime = 1 + (AILevel / 5f); //From 1 - 3
+                    SecondaryGun.ShootPower = 1 + (AILevel / 2.5f); // From 1 - 5
                 }
             }
 
