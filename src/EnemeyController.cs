@@ -343,7 +343,7 @@ public class EnemeyController : MonoBehaviour
                 {
                     MainGun.ShootRate = 2 - (AILevel / 6.5f);
                     MainGun.ShootingTime = 2 + (AILevel / 3f);
-                    MainGun.ShootPower = 5 + (AILevel * BaseTimeThrowGrenade / 10f);
+                    MainGun.ShootPower = 5 + (AILevel * 15f / 10f);
                 }
 
                 else if (MainGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
@@ -360,7 +360,7 @@ public class EnemeyController : MonoBehaviour
                 {
                     SecondaryGun.ShootRate = 2 - (AILevel / 6.5f);
                     SecondaryGun.ShootingTime = 2 + (AILevel / 3f);
-                    SecondaryGun.ShootPower = 5 + (AILevel * BaseTimeThrowGrenade / 10f);
+                    SecondaryGun.ShootPower = 5 + (AILevel * 15f / 10f);
                 }
 
                 else if (SecondaryGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
@@ -515,7 +515,7 @@ public class EnemeyController : MonoBehaviour
             BossGetBulletReaction.NumberGetBullet++;
             BossGetBulletReaction.GetBulletAtTime = levelManager.remainTime;
 
-            if (BossGetBulletReaction.NumberGetBullet >= Mathf.Abs(AILevel - distZombieNear + BossGetBulletReaction.MinBulletGotToCover))
+            if (BossGetBulletReaction.NumberGetBullet >= Mathf.Abs(AILevel - 10 + BossGetBulletReaction.MinBulletGotToCover))
             {
                 ChangeCover(true);
                 TimerOutOfCover = ActiveGunClass.ShootingTime + RndAmingTime + RndWaitingReturnCover;
@@ -984,7 +984,7 @@ public class EnemeyController : MonoBehaviour
         {
             if (Random.value > 0.5f && CoverPos.RightCoverPos && !CoverPos.RightCoverPos.Used)
             {
-                if (Random.Range(0, distZombieNear) > AILevel)
+                if (Random.Range(0, 10) > AILevel)
                 {
                     CoverPos.Used = false;
                     CoverPos = CoverPos.RightCoverPos;
@@ -993,7 +993,7 @@ public class EnemeyController : MonoBehaviour
             }
             else if (CoverPos.LeftCoverPos && !CoverPos.LeftCoverPos.Used)
             {
-                if (Random.Range(0, distZombieNear) > AILevel)
+                if (Random.Range(0, 10) > AILevel)
                 {
                     CoverPos.Used = false;
                     CoverPos = CoverPos.LeftCoverPos;
