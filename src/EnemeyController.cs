@@ -343,14 +343,14 @@ public class EnemeyController : MonoBehaviour
                 {
                     MainGun.ShootRate = 2 - (AILevel / 6.5f);
                     MainGun.ShootingTime = 2 + (AILevel / 3f);
-                    MainGun.ShootPower = 5 + (AILevel * 15f / 10f);
+                    MainGun.ShootPower = HandgunShootPowerBase + (AILevel * 15f / 10f);
                 }
 
                 else if (MainGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
                 {
                     MainGun.ShootRate = 0.5f - (AILevel / 25f); //From 0.5 - 0.1  
-                    MainGun.ShootingTime = 1 + (AILevel / 5f); //From 1 - 3
-                    MainGun.ShootPower = 1 + (AILevel / 2.5f); // From 1 - 5
+                    MainGun.ShootingTime = MachinegunShootTimeBase + (AILevel / 5f); //From 1 - 3
+                    MainGun.ShootPower = MachinegunShootPowerBase + (AILevel / 2.5f); // From 1 - 5
                 }
             }
 
@@ -360,14 +360,14 @@ public class EnemeyController : MonoBehaviour
                 {
                     SecondaryGun.ShootRate = 2 - (AILevel / 6.5f);
                     SecondaryGun.ShootingTime = 2 + (AILevel / 3f);
-                    SecondaryGun.ShootPower = 5 + (AILevel * 15f / 10f);
+                    SecondaryGun.ShootPower = HandgunShootPowerBase + (AILevel * 15f / 10f);
                 }
 
                 else if (SecondaryGun.GunPrefabs[0].GetComponent<GunController>().type == GunController.Type.MachineGun)
                 {
                     SecondaryGun.ShootRate = 0.5f - (AILevel / 25f); //From 0.5 - 0.1  
-                    SecondaryGun.ShootingTime = 1 + (AILevel / 5f); //From 1 - 3
-                    SecondaryGun.ShootPower = 1 + (AILevel / 2.5f); // From 1 - 5
+                    SecondaryGun.ShootingTime = MachinegunShootTimeBase + (AILevel / 5f); //From 1 - 3
+                    SecondaryGun.ShootPower = MachinegunShootPowerBase + (AILevel / 2.5f); // From 1 - 5
                 }
             }
 
