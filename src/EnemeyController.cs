@@ -309,8 +309,7 @@ public class EnemeyController : MonoBehaviour
         ZombieDialogueDead.Init(this);
 
 
-        var transforms = animator.GetComponentsInChildren<Transform>();
-        foreach (var item in transforms)
+        foreach (var item in animator.GetComponentsInChildren<Transform>())
         {
             if (item.name.Equals(GunShootPlaceName))
             {
@@ -1070,8 +1069,7 @@ public class EnemeyController : MonoBehaviour
     }
     private void SetSendHitMessage()
     {
-        var capsul = GetComponentsInChildren<CapsuleCollider>();
-        foreach (var item in capsul)
+        foreach (var item in GetComponentsInChildren<CapsuleCollider>())
         {
             if (!item.GetComponent<HealthController>())
             {
