@@ -166,16 +166,16 @@ public class EnemyVehicleController : MonoBehaviour
       if (mode == Mode.Car)
       {
         SpeedAiming = 10 + (AILevel * 2);
-        ShootRate = 0.4f - ((float)AILevel / 30f);
+        ShootRate = 0.4f - (AILevel / 30f);
         ShootPower = 5 + AILevel;
-        MinMaxShootingTime = new Vector2(4, 6) + Vector2.one * ((float)AILevel / 10f) * 2;
+        MinMaxShootingTime = new Vector2(4, 6) + Vector2.one * (AILevel / 10f) * 2;
       }
       else if (mode == Mode.Helicopter)
       {
-        SpeedAiming = 1 + (((float)AILevel / 10f));
-        ShootRate = 0.11f - ((float)AILevel / 200f);
+        SpeedAiming = 1 + (AILevel / 10f);
+        ShootRate = 0.11f - (AILevel / 200f);
         ShootPower = 3 + (AILevel);
-        MinMaxShootingTime = new Vector2(2, 4) + Vector2.one * ((float)AILevel / 10f) * 2;
+        MinMaxShootingTime = new Vector2(2, 4) + Vector2.one * (AILevel / 10f) * 2;
       }
 
     }
