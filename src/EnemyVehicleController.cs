@@ -303,9 +303,9 @@ public class EnemyVehicleController : MonoBehaviour
     }
     else
     {
-      float aiLevelFloat = (1 + AILevel / 10f);
+      float aiLevelFactor = (1 + AILevel / 10f);
       if (playerManager.CoverInChanging == false)
-        positionTarget = PlayerTr.position + PlayerTr.forward * HelicopterDisOfPlayer + Vector3.up * Helicopterheight + new Vector3(Suspension * aiLevelFloat * Mathf.Sin(Time.time * Ferequency * aiLevelFloat), (Suspension / 10) * Mathf.Cos(Time.time * Ferequency * aiLevelFloat + Suspension * 17), (Suspension / 4) * Mathf.Sin(Time.time * Ferequency * aiLevelFloat * 0.5f));
+        positionTarget = PlayerTr.position + PlayerTr.forward * HelicopterDisOfPlayer + Vector3.up * Helicopterheight + new Vector3(Suspension * aiLevelFactor * Mathf.Sin(Time.time * Ferequency * aiLevelFactor), (Suspension / 10) * Mathf.Cos(Time.time * Ferequency * aiLevelFactor + Suspension * 17), (Suspension / 4) * Mathf.Sin(Time.time * Ferequency * aiLevelFactor * 0.5f));
 
       tr.position = Vector3.Lerp(transform.position, positionTarget, SpeedHeliMove * Time.deltaTime);
 
@@ -494,8 +494,8 @@ public class EnemyVehicleController : MonoBehaviour
     for (int i = 0; i < Wheels.Length; i++)
     {
       Vector3 dir = Wheels[i].position - tr.position;
-      float signAngele = Vector3.Angle(tr.forward,dir );
-      if (signAngele < 90)
+      float wheelAngle = Vector3.Angle(tr.forward,dir );
+      if (wheelAngle < 90)
       {
         Vector3 targetEular = WheelsCtrl[i].localEulerAngles;
         targetEular.y = steerLerpAngle;
