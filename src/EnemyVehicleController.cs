@@ -381,7 +381,6 @@ public class EnemyVehicleController : MonoBehaviour
   {
     bool ShootSomthing = false;
     bool ShootTargetDead = false;
-    bool ShooTargetNearly = false;
     RaycastHit hit;
 
     firePoint.localEulerAngles = Vector3.zero;
@@ -484,8 +483,6 @@ public class EnemyVehicleController : MonoBehaviour
     float distanse = direction.magnitude;
     if (distanse == 0)
       return;
-
-    float angleFix = Vector3.SignedAngle(tr.forward, direction, Vector3.up);
 
     steerAngle = Vector3.SignedAngle(lastDirection, tr.forward, Vector3.up) * 50;
     steerLerpAngle = Mathf.Lerp(steerLerpAngle, steerAngle, Time.deltaTime * 3);
