@@ -132,13 +132,13 @@ public class HealthController : MonoBehaviour
         //  First Value should be More than last(Health)
         if (destructionSteps.Length > 1 && destructionSteps[0].stepHealth > destructionSteps[1].stepHealth)
         {
-            List<DestructionSteps> d = new List<DestructionSteps>();
-            foreach (DestructionSteps ds in destructionSteps)
+            List<DestructionSteps> steps = new List<DestructionSteps>();
+            foreach (DestructionSteps step in destructionSteps)
             {
-                d.Add(ds);
+                steps.Add(step);
             }
-            d.Reverse();
-            destructionSteps = d.ToArray();
+            steps.Reverse();
+            destructionSteps = steps.ToArray();
         }
         currentStep = destructionSteps.Length;
         audioSource = GetComponent<AudioSource>();
