@@ -261,7 +261,6 @@ public class HealthController : MonoBehaviour
         {
             type = RootHealth.type;
             enemyType = RootHealth.enemyType;
-            enemyType = RootHealth.enemyType;
             explodable = RootHealth.explodable;
             explosionRadius = RootHealth.explosionRadius;
             Resistance = RootHealth.Resistance;
