@@ -246,7 +246,7 @@ public class HUD : MonoBehaviour
     public void ShowBullets(int CurrentBullets, int AllBullets, int MagazinSize)
     {
         string tempStr = AllBullets.ToString();
-        ClipSizeSlider.fillAmount = (float)CurrentBullets / (float)MagazinSize;
+        ClipSizeSlider.fillAmount = (float)CurrentBullets / MagazinSize;
         if (tempStr.Length > 4)
         {
             TxtAllBullets.text = " ∞ ";

@@ -480,7 +480,7 @@ public class PlayerManager : MonoBehaviour
     {
         hud.InteractibleAllButtons(false);
         yield return new WaitWhile(() => PlayerStateCurrent != PlayerState.InCover);
-        if (((float)currentGun.CurrentBullets / (float)currentGun.MagazineSize) < 0.3f) Reload();
+        if (((float)currentGun.CurrentBullets / currentGun.MagazineSize) < 0.3f) Reload();
         else if (PlayerStateCurrent != PlayerState.InPowerup) hud.InteractibleAllButtons(true);
         GoingBackToCover = false;
     }
@@ -650,7 +650,7 @@ public class PlayerManager : MonoBehaviour
     {
         if (DatabaseManager.Instance.Chapters.currentChapterIndex == 0)
         {
-            float assistant = 1 - ((float)DatabaseManager.Instance.Chapters.currentLevelIndex / (float)DatabaseManager.Instance.Chapters.Items.Length);
+            float assistant = 1 - ((float)DatabaseManager.Instance.Chapters.currentLevelIndex / DatabaseManager.Instance.Chapters.Items.Length);
 
             Gun.MaxZoom -= assistant * 4;
             MachineGun.MaxZoom -= assistant * 3;
