@@ -615,7 +615,7 @@ public class HUD : MonoBehaviour
     Coroutine alterTimeEndAnimate;
     public void EndTime()
     {
-        TxtTimer.transform.localScale = new Vector3(1, 1, 1);
+        TxtTimer.transform.localScale = Vector3.one;
         TxtTimer.color = FristTimerColor;
         TimeBackground.color = FristTimeBackgroundColor;
         AudioManager.Instance.SFX.PlayEndTime();
