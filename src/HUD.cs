@@ -245,9 +245,9 @@ public class HUD : MonoBehaviour
 
     public void ShowBullets(int CurrentBullets, int AllBullets, int MagazinSize)
     {
-        string tempStr = AllBullets.ToString();
+        string allBulletsText = AllBullets.ToString();
         ClipSizeSlider.fillAmount = (float)CurrentBullets / MagazinSize;
-        if (tempStr.Length > 4)
+        if (allBulletsText.Length > 4)
         {
             TxtAllBullets.text = " ∞ ";
             ReloadButtonAlarm(false);
@@ -309,9 +309,9 @@ public class HUD : MonoBehaviour
     public void FocusGunPointer(float value)
     {
         GunPointer.transform.localScale = Vector3.one * (1 + (1f - value) / 2f);
-        Color temp = GunImage.color;
-        temp.a = 0.7f + value;
-        GunImage.color = temp;
+        Color pointerColor = GunImage.color;
+        pointerColor.a = 0.7f + value;
+        GunImage.color = pointerColor;
     }
     #endregion
 
@@ -946,17 +946,17 @@ public class HUD : MonoBehaviour
                 Hide();
                 return;
             }
-            DatabaseManager.Chapter.Item.LevelItems.Star level = DatabaseManager.Instance.Chapters.CurrentLevel.Stars;
+            DatabaseManager.Chapter.Item.LevelItems.Star stars = DatabaseManager.Instance.Chapters.CurrentLevel.Stars;
             for (int i = 1; i <= missionStars.Length; i++)
             {
-                if (i >= level.targets.Length)
+                if (i >= stars.targets.Length)
                 {
                     missionStars[i - 1].Hide();
                 }
                 else
                 {
                     missionStars[i - 1].instanceClass = this;
-                    missionStars[i - 1].Show(level.targets[i]);
+                    missionStars[i - 1].Show(stars.targets[i]);
                 }
             }
         }
