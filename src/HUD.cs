@@ -723,8 +723,7 @@ public class HUD : MonoBehaviour
         {
             Vector3 targetDir = lookDirection.position - enemyTr.position;
 
-            Vector3 forward2 = -lookDirection.forward;
-            float angle = Vector3.SignedAngle(targetDir, forward2, Vector3.up);
+            float angle = Vector3.SignedAngle(targetDir, -lookDirection.forward, Vector3.up);
 
             if (angle < -15)
             {
