@@ -553,7 +553,7 @@ public class AudioManager : MonoBehaviour
     {
         highMusic = high;
         multiplyTransitionChangeMusicSpeed = lerpSpeed;
-        volumeMusicNow = highMusic ? VolumeMusic : VolumeMusic / 4;
+        volumeMusicNow = highMusic ? VolumeMusic : VolumeMusic / DeviderVolumeMusic;
         if (musicIndex != -1)
             ASs[musicIndex].volume = volumeMusicNow;
     }

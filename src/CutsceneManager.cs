@@ -173,7 +173,7 @@ public class CutsceneManager : MonoBehaviour
 
         if (!PlayerManager.Instance.Dead)
         {
-            if (GameManager.instance.gameMod != 0  || cutsceneType == Type.Intro || cutsceneType == Type.MiddleGame)
+            if (GameManager.instance.gameMod != GameManager.GameMod.Mission  || cutsceneType == Type.Intro || cutsceneType == Type.MiddleGame)
                 PlayerManager.Instance.SetEndCutscene();
         }
 

@@ -124,7 +124,7 @@ public class MenuLocationController : MonoBehaviour
                 {
                 GameObject g =Instantiate(idleMenuId == 0?  DatabaseManager.Instance.HandGunsProfile.GetGunPrefab(): DatabaseManager.Instance.MachinGunsProfile.GetGunPrefab(), hands[i]);
 
-                g.transform.localEulerAngles = new Vector3(0,0,0);
+                g.transform.localEulerAngles = Vector3.zero;
                 }
         }
         characterInStage.GetComponent<Animator>().SetInteger("MenuIdle",idleMenuId);
