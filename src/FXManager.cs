@@ -360,7 +360,7 @@ public class FXManager : MonoBehaviour
 
                 missleCurrentPos = playerPos + playerTr.forward * 20.0f
                     +
-                    new Vector3((float)Rndx, (float)0, (float)Rndz);
+                    new Vector3(Rndx, 0, Rndz);
 
                 if (Vector3.Distance(playerPos, missleCurrentPos) < 10.0f)
                 {
