@@ -387,8 +387,7 @@ public class Tween : MonoBehaviour {
             yield return null;
         }
         while (Mathf.Abs(a - target) >= 0.01f);
-        a = target;
-        canvasGroup.alpha = a;
+        canvasGroup.alpha = target;
 
 
         if(endAction!=null) {
@@ -423,8 +422,6 @@ public class Tween : MonoBehaviour {
     }
 
     IEnumerator FillAmountMoveTowardsCoroutine(Image img, float target, float moveSpeed,bool scaledTime, UnityAction action) {
-        float amount = img.fillAmount;
-
         do {
             img.fillAmount = Mathf.MoveTowards(img.fillAmount,target,moveSpeed*(scaledTime?Time.deltaTime:Time.unscaledDeltaTime));
             yield return null;
@@ -443,8 +440,6 @@ public class Tween : MonoBehaviour {
     }
 
     IEnumerator SliderValueMoveTowardsCoroutine(Slider slider, float target, float moveSpeed,bool scaledTime, UnityAction action) {
-        float amount = slider.value;
-
         do {
             slider.value = Mathf.MoveTowards(slider.value, target,moveSpeed*(scaledTime?Time.deltaTime:Time.unscaledDeltaTime));
             yield return null;
@@ -480,7 +475,6 @@ public class Tween : MonoBehaviour {
     }
 
     IEnumerator FOVMoveTowardsCoroutine(Camera cam, float target, float moveSpeed, bool scaledTime, UnityAction action) {
-        float amount = cam.fieldOfView;
         do {
             cam.fieldOfView = Mathf.MoveTowards(cam.fieldOfView,target,moveSpeed*(scaledTime?Time.deltaTime:Time.unscaledDeltaTime));
             yield return null;
@@ -569,8 +563,7 @@ public class Tween : MonoBehaviour {
 
     IEnumerator MaterialLerpToCoroutine(Material material, float target, float duration, bool scaledTime) {
         float timer = 0f;
-        float start = 0f;
-        start = material.GetFloat("_Blend");
+        float start = material.GetFloat("_Blend");
         do {
             timer += scaledTime ? Time.deltaTime : Time.unscaledDeltaTime;
             material.SetFloat("_Blend", SetFloat(start, target, timer / duration));
