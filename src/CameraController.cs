@@ -72,14 +72,14 @@ public class CameraController : MonoBehaviour
 
         #region random
 
-        float r1;
-        float r2;
+        float randomX;
+        float randomY;
 
-        r1 = UnityEngine.Random.RandomRange(-1f, 1f)*Mathf.Clamp01(Mathf.Abs(horizontal) + Mathf.Abs(vertical / 2));
-        r2 = UnityEngine.Random.RandomRange(-1f, 1f)*Mathf.Clamp01(Mathf.Abs(horizontal / 2) + Mathf.Abs(vertical));
+        randomX = UnityEngine.Random.RandomRange(-1f, 1f)*Mathf.Clamp01(Mathf.Abs(horizontal) + Mathf.Abs(vertical / 2));
+        randomY = UnityEngine.Random.RandomRange(-1f, 1f)*Mathf.Clamp01(Mathf.Abs(horizontal / 2) + Mathf.Abs(vertical));
 
-        x = Mathf.Clamp(Screen.width / 2 + (horizontal * SnapThreshold) + (Screen.width / SnapThreshold) * r1, 0, Screen.width);
-        y = Mathf.Clamp(Screen.height / 2 + (vertical * SnapThreshold) + (Screen.height / SnapThreshold) * r2, 0, Screen.height);
+        x = Mathf.Clamp(Screen.width / 2 + (horizontal * SnapThreshold) + (Screen.width / SnapThreshold) * randomX, 0, Screen.width);
+        y = Mathf.Clamp(Screen.height / 2 + (vertical * SnapThreshold) + (Screen.height / SnapThreshold) * randomY, 0, Screen.height);
 
         #endregion
         ray = camera.ScreenPointToRay(new Vector2(x, y));
@@ -157,7 +157,7 @@ public class CameraController : MonoBehaviour
         float cloasetAngle = 180;
 
         HealthController cloasetBomb = null;
-        float BombAngle = 180;
+        float closestBombDistance = 180;
 
         float BombDistance;
 
@@ -225,10 +225,10 @@ public class CameraController : MonoBehaviour
                     }
 
                     BombDistance = Vector3.Distance(cloasetEnemy.tr.position, allHealths[i].tr.position);
-                    if (BombDistance < BombAngle)
+                    if (BombDistance < closestBombDistance)
                     {
                         cloasetBomb = allHealths[i];
-                        BombAngle = BombDistance;
+                        closestBombDistance = BombDistance;
                         FoundAutoTarget = true;
                     }
                 }
@@ -505,10 +505,10 @@ public class CameraController : MonoBehaviour
             }
             else
             {
-                float signed1 = Vector3.SignedAngle(tr.forward, LookTarget.position -tr.position, Vector3.up);
-                float signed2 = Vector3.SignedAngle(tr.forward, LookTarget.position -tr.position, Vector3.right);
-                rotateHorizontal -=  signed1 / 2;
-                rotateVertical +=  signed2 / 2;
+                float signedHorizontal = Vector3.SignedAngle(tr.forward, LookTarget.position -tr.position, Vector3.up);
+                float signedVertical = Vector3.SignedAngle(tr.forward, LookTarget.position -tr.position, Vector3.right);
+                rotateHorizontal -=  signedHorizontal / 2;
+                rotateVertical +=  signedVertical / 2;
             }
 
             if (rotateHorizontal > 180)
@@ -614,10 +614,10 @@ public class CameraController : MonoBehaviour
         get
         {
             if (!LimitedVerticalTop || !LimitedVerticalDown) return LimitedVertical;
-            Vector2 lh;
-            lh.x = -Vector3.Angle(playerTransform.forward, LimitedVerticalDown.position - playerTransform.position);
-            lh.y = Vector3.Angle(playerTransform.forward, LimitedVerticalTop.position - playerTransform.position);
-            return lh;
+            Vector2 lv;
+            lv.x = -Vector3.Angle(playerTransform.forward, LimitedVerticalDown.position - playerTransform.position);
+            lv.y = Vector3.Angle(playerTransform.forward, LimitedVerticalTop.position - playerTransform.position);
+            return lv;
         }
     }
 
