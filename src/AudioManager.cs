@@ -360,14 +360,14 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-	AudioSource AddNew(bool SFXorMusic){
+	AudioSource AddNew(bool isSFX){
 		AudioSource newAs = new GameObject ("AS_" + ASs.Count).AddComponent<AudioSource> ();
 		newAs.loop = false;
 		newAs.playOnAwake = false;
 		newAs.spatialBlend = 0f;
 		newAs.transform.SetParent (transform);
 		ASs.Add (newAs);
-		if (SFXorMusic) {
+		if (isSFX) {
 			newAs.outputAudioMixerGroup = audioMixer.FindMatchingGroups ("Fx") [0];
 		} else {
 			newAs.outputAudioMixerGroup = audioMixer.FindMatchingGroups ("Music") [0];

@@ -122,9 +122,9 @@ public class MenuLocationController : MonoBehaviour
         {
                 if (hands[i].name.Equals("Gun_Shoot_point"))
                 {
-                GameObject g =Instantiate(idleMenuId == 0?  DatabaseManager.Instance.HandGunsProfile.GetGunPrefab(): DatabaseManager.Instance.MachinGunsProfile.GetGunPrefab(), hands[i]);
+                GameObject gun =Instantiate(idleMenuId == 0?  DatabaseManager.Instance.HandGunsProfile.GetGunPrefab(): DatabaseManager.Instance.MachinGunsProfile.GetGunPrefab(), hands[i]);
 
-                g.transform.localEulerAngles = Vector3.zero;
+                gun.transform.localEulerAngles = Vector3.zero;
                 }
         }
         characterInStage.GetComponent<Animator>().SetInteger("MenuIdle",idleMenuId);
