@@ -17,8 +17,8 @@ public class CheckVersion : MonoBehaviour
 
     void Start()
     {
-        string tempString = Application.version.Replace("f", "").Replace("a", "").Replace("b", "").Replace("p", "").Replace("v", "");
-        currentInstalledVersion = (float)double.Parse(tempString, System.Globalization.CultureInfo.InvariantCulture);
+        string versionNumber = Application.version.Replace("f", "").Replace("a", "").Replace("b", "").Replace("p", "").Replace("v", "");
+        currentInstalledVersion = (float)double.Parse(versionNumber, System.Globalization.CultureInfo.InvariantCulture);
 
         forceUpdatePage.SetActive(false);
         normalUpdatePage.SetActive(false);
