@@ -40,42 +40,42 @@ public class Sample_GunShop: MonoBehaviour
             }
         }
 
-        public void Set(DatabaseManager.GunClass gunItem)
+        public void Set(DatabaseManager.GunClass gunClass)
         {
             SetAction =delegate
             {
-                Set(gunItem);
+                Set(gunClass);
             };
             
-            if (gunItem.Items.Length == 0)
+            if (gunClass.Items.Length == 0)
             {
                 Close();
                 return;
             }
             activeItems = 0;
-            indexSelected = gunItem.Index;
+            indexSelected = gunClass.Index;
             ChangeSelectedItem(indexSelected);
             for (int i = 0; i < Items.Length; i++)
             {
-                if(i< gunItem.Items.Length)
+                if(i< gunClass.Items.Length)
                 {
                     var TheIndex = i;
                     Items[i].gameObject.SetActive(true);
                     Items[i].Init(
-                        gunItem.Items[i].UiIcon,
-                        gunItem.Items[i].unlockStars.ToString(),
-                        gunItem.Items[i].bought,
-                        gunItem.Items[i].GetPrice,
+                        gunClass.Items[i].UiIcon,
+                        gunClass.Items[i].unlockStars.ToString(),
+                        gunClass.Items[i].bought,
+                        gunClass.Items[i].GetPrice,
                         delegate
                         {
-                            if (gunItem.Items[TheIndex].bought)
+                            if (gunClass.Items[TheIndex].bought)
                             {
-                                gunItem.Select(TheIndex);
+                                gunClass.Select(TheIndex);
                                 ChangeSelectedItem(TheIndex);
                             }
                         },
                         indexSelected == i,
-                        !gunItem.Items[i].unlockedItem
+                        !gunClass.Items[i].unlockedItem
                         );
 
                     activeItems++;
