@@ -78,13 +78,13 @@ public class Menu_Map : MonoBehaviourUI {
 		if (!show)
 			return;
 
-		Vector3 nextFrameRot = new Vector3 (
+		Vector3 nextFramePosition = new Vector3 (
 			(Mathf.Sin (Time.time / 2 + offsetBackAnim) + Mathf.Sin (Time.time + offsetBackAnim)) * 10,
 			(Mathf.Cos (Time.time + 45 + offsetBackAnim) + Mathf.Cos (Time.time / 4 + offsetBackAnim)) * 5,
 			0
 		);
-		MapBackgroundRoot.localPosition = nextFrameRot;
-		MapItemsRoot.localPosition = nextFrameRot * 0.7f;
+		MapBackgroundRoot.localPosition = nextFramePosition;
+		MapItemsRoot.localPosition = nextFramePosition * 0.7f;
 
 		Vector3 nextFrameRotBack = new Vector3 (
 			(Mathf.Sin (Time.time + 180 + offsetBackAnim)) * 2,
@@ -123,7 +123,7 @@ public class Menu_Map : MonoBehaviourUI {
 		var LevelItems = databaseManager.Chapters.Items[CrrentChapter].Levels;
 		var itemsCount = LevelItems.Length;
 		MiniItemsRoot.SetActive (false);
-		var tempLimitLocker = 0;
+		var lastUnlockedLevel = 0;
 		for (var i = 0; i < UIItems.Length; i++) {
 			if (i >= itemsCount) {
 				UIItems[i].gameObject.SetActive (false);
@@ -156,7 +156,7 @@ public class Menu_Map : MonoBehaviourUI {
 			}
 
 			if (databaseManager.Chapters.Items[CrrentChapter].Levels[Mathf.Clamp (i - 1, 0, 100)].Done)
-				tempLimitLocker = i;
+				lastUnlockedLevel = i;
 
 			Vector2 uiLocation = databaseManager.Chapters.Items[CrrentChapter].Levels[i].LevelUILocation;
 			var ratio = (float) Screen.height / Screen.width;
@@ -164,7 +164,7 @@ public class Menu_Map : MonoBehaviourUI {
 			UIItems[i].GetComponent<RectTransform> ().localScale = new Vector3 (1, ratio * (16f / 9), 1);
 		}
 
-		databaseManager.Chapters.SelectLevel (tempLimitLocker);
+		databaseManager.Chapters.SelectLevel (lastUnlockedLevel);
 	}
 
 	private void ShowEndelessbuttonsOnMap () {
