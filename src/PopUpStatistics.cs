@@ -251,10 +251,10 @@ public class PopUpStatistics : MonoBehaviour
         yield return new WaitForSeconds(DelayTimeShowStatistics);
         PistolTargets.RootPannel.SetActive(true);
 
-        float handgunKillTxt = LevelManager.Instance.statistics.HandGunKill;
-        PistolTargets.TxtShowResult.text = handgunKillTxt.ToString();
+        float handgunKillCount = LevelManager.Instance.statistics.HandGunKill;
+        PistolTargets.TxtShowResult.text = handgunKillCount.ToString();
 
-        if (handgunKillTxt == 0)
+        if (handgunKillCount == 0)
         {
             PistolTargets.Icon.sprite = FailItem;
             PistolTargets.Icon.color = BtnLoseColor;
@@ -268,10 +268,10 @@ public class PopUpStatistics : MonoBehaviour
 
         yield return new WaitForSeconds(DelayTimeShowStatistics);
         MachinGunTargets.RootPannel.SetActive(true);
-        float machineGunKillTxt = LevelManager.Instance.statistics.MachineGunKill;
-        MachinGunTargets.TxtShowResult.text = machineGunKillTxt.ToString();
+        float machineGunKillCount = LevelManager.Instance.statistics.MachineGunKill;
+        MachinGunTargets.TxtShowResult.text = machineGunKillCount.ToString();
 
-        if (machineGunKillTxt == 0)
+        if (machineGunKillCount == 0)
         {
             MachinGunTargets.Icon.sprite = FailItem;
             MachinGunTargets.Icon.color = BtnLoseColor;
@@ -285,10 +285,10 @@ public class PopUpStatistics : MonoBehaviour
 
         yield return new WaitForSeconds(DelayTimeShowStatistics);
         GrenadeKill.RootPannel.SetActive(true);
-        float grenadekillTxt = LevelManager.Instance.statistics.GrenadeKill;
-        GrenadeKill.TxtShowResult.text = grenadekillTxt.ToString();
+        float grenadeKillCount = LevelManager.Instance.statistics.GrenadeKill;
+        GrenadeKill.TxtShowResult.text = grenadeKillCount.ToString();
 
-        if (grenadekillTxt == 0)
+        if (grenadeKillCount == 0)
         {
             GrenadeKill.Icon.sprite = FailItem;
             GrenadeKill.Icon.color = BtnLoseColor;
@@ -341,8 +341,8 @@ public class PopUpStatistics : MonoBehaviour
 
             if (win)
             {
-                var NextLevelThisChapter = DatabaseManager.Instance.Chapters.Items[DatabaseManager.Instance.Chapters.currentChapterIndex];
-                if (DatabaseManager.Instance.Chapters.currentLevelIndex + 1 < NextLevelThisChapter.Levels.Length)
+                var currentChapter = DatabaseManager.Instance.Chapters.Items[DatabaseManager.Instance.Chapters.currentChapterIndex];
+                if (DatabaseManager.Instance.Chapters.currentLevelIndex + 1 < currentChapter.Levels.Length)
                 {                  
                     BtnNextLevel.gameObject.SetActive(true);
                 }
