@@ -264,11 +264,11 @@ public class Menu_Armory : MonoBehaviourUI
         Destroy(characterInStage);
         characterInStage = Instantiate(databaseManager.CharactersProfile.characterItems[currentCharacter].characterTypes[0].Item, characterPoint);
         var gun = Time.time % 60 < 30 ? 0 : 1;
-        foreach (var i in characterInStage.GetComponentsInChildren<Transform>())
+        foreach (var child in characterInStage.GetComponentsInChildren<Transform>())
         {
-            if (string.Equals(i.name, "Gun_Shoot_point"))
+            if (string.Equals(child.name, "Gun_Shoot_point"))
             {
-                var go_gun = Instantiate(gun == 0 ? DatabaseManager.Instance.HandGunsProfile.GetGunPrefab() : DatabaseManager.Instance.MachinGunsProfile.GetGunPrefab(), i);
+                var go_gun = Instantiate(gun == 0 ? DatabaseManager.Instance.HandGunsProfile.GetGunPrefab() : DatabaseManager.Instance.MachinGunsProfile.GetGunPrefab(), child);
                 go_gun.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
             }
         }
@@ -313,13 +313,13 @@ public class Menu_Armory : MonoBehaviourUI
             return;
         }
         AudioManager.Instance.SFX.PlayBuyItem();
-        int result = databaseManager.CharactersProfile.characterItems[currentCharacter].characterTypes[0].price;
-        if (databaseManager.CurrencyProfile.Coin.Value < result)
+        int price = databaseManager.CharactersProfile.characterItems[currentCharacter].characterTypes[0].price;
+        if (databaseManager.CurrencyProfile.Coin.Value < price)
         {
             UIHelper.Instance.ShowPopUpNoMony();
             return;
         }
-        UIHelper.Instance.ShowPopUpAcceptBuyCharacter(StringHelpers.MoneyFormat(result));
+        UIHelper.Instance.ShowPopUpAcceptBuyCharacter(StringHelpers.MoneyFormat(price));
     }
 
     void FinalSelectChar()
