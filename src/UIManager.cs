@@ -60,9 +60,9 @@ public sealed class UIManager : MonoBehaviour
             return;
         }
 
-        int rand = UnityEngine.Random.Range(0, databaseManager.Chapters.Items.Length);
+        int chapterIndex = UnityEngine.Random.Range(0, databaseManager.Chapters.Items.Length);
 
-        GameObject locPrefab = databaseManager.Chapters.Items[rand].MainMenu3DLocation;
+        GameObject locPrefab = databaseManager.Chapters.Items[chapterIndex].MainMenu3DLocation;
         if (locPrefab)
         {
             NowMainMenu3DObject = Instantiate(locPrefab, MainMenu3DLocationParent);
@@ -373,10 +373,10 @@ public sealed class UIManager : MonoBehaviour
     /// <summary>
     /// Opens the web link address.
     /// </summary>
-    /// <param name="st">St.</param>
-    public void OpenWebLinkAddress(string st)
+    /// <param name="url">Url.</param>
+    public void OpenWebLinkAddress(string url)
     {
-        Application.OpenURL(st);
+        Application.OpenURL(url);
     }
     /// <summary>
     /// Activates the location.
