@@ -34,8 +34,7 @@ public class Menu_Map : MonoBehaviourUI {
 		databaseManager = DatabaseManager.Instance;
 		UIItems = new UILevelItem[10];
 		for (var i = 0; i < 10; i++) {
-			var NewLevelItem = Instantiate (UIItemPrefab, MapItemsRoot);
-			UIItems[i] = NewLevelItem;
+			UIItems[i] = Instantiate (UIItemPrefab, MapItemsRoot);
 		}
 	}
 
@@ -120,8 +119,7 @@ public class Menu_Map : MonoBehaviourUI {
 	}
 
 	private void ShowbuttonsOnMap () {
-		var LevelItems = databaseManager.Chapters.Items[CrrentChapter].Levels;
-		var itemsCount = LevelItems.Length;
+		var itemsCount = databaseManager.Chapters.Items[CrrentChapter].Levels.Length;
 		MiniItemsRoot.SetActive (false);
 		var lastUnlockedLevel = 0;
 		for (var i = 0; i < UIItems.Length; i++) {

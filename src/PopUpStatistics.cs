@@ -316,8 +316,7 @@ public class PopUpStatistics : MonoBehaviour
         yield return new WaitWhile(() => PraiseManager.InWork);
 
         var isShowRateUs = PlayerPrefs.HasKey(RateUSKey);
-        var time = Time.realtimeSinceStartup;
-        if (!isShowRateUs && time > 360 && Random.value > 0.5f && win)
+        if (!isShowRateUs && Time.realtimeSinceStartup > 360 && Random.value > 0.5f && win)
         {
             UIHelper.Instance.ShowPopUpShowPopUpRateUS(RateUs);
         }
