@@ -269,7 +269,7 @@ public class Menu_Armory : MonoBehaviourUI
             if (string.Equals(child.name, "Gun_Shoot_point"))
             {
                 var go_gun = Instantiate(gun == 0 ? DatabaseManager.Instance.HandGunsProfile.GetGunPrefab() : DatabaseManager.Instance.MachinGunsProfile.GetGunPrefab(), child);
-                go_gun.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
+                go_gun.transform.localEulerAngles = Vector3.zero;
             }
         }
         characterInStage.GetComponent<Animator>().SetInteger("MenuIdle", gun);
