@@ -370,9 +370,9 @@ public class EnemeyController : MonoBehaviour
                 }
             }
 
-            MinMaxCoverTime = new Vector2(8, 10) - new Vector2(1, 1) * (AILevel + 1f) / 2f;
-            MinMaxStartAming = new Vector2(4, 6) - new Vector2(1, 1) * (AILevel) / 3f;
-            MinMaxWaitBackCover = new Vector2(3, 4) - new Vector2(1, 1) * (AILevel) / 5f;
+            MinMaxCoverTime = new Vector2(8, 10) - Vector2.one * (AILevel + 1f) / 2f;
+            MinMaxStartAming = new Vector2(4, 6) - Vector2.one * (AILevel) / 3f;
+            MinMaxWaitBackCover = new Vector2(3, 4) - Vector2.one * (AILevel) / 5f;
 
             if (health.Resistance == 0f)
                 health.Resistance = 0.5f + ((AILevel - 1) * 0.7f);
@@ -1095,7 +1095,7 @@ public class EnemeyController : MonoBehaviour
     public void InitGun()
     {
         var gunRnd = Instantiate(MainGun.GunPrefabs[Random.Range(0, MainGun.GunPrefabs.Length)].gameObject, GunShotPlace);
-        gunRnd.transform.localEulerAngles = new Vector3(0, 0, 0);
+        gunRnd.transform.localEulerAngles = Vector3.zero;
         currentGun = gunRnd.GetComponent<GunController>();
         ActiveGunClass = MainGun;
         mainGunController = currentGun;
@@ -1106,7 +1106,7 @@ public class EnemeyController : MonoBehaviour
         if (SecondaryGun.GunPrefabs.Length != 0)
         {
             var secondGunRnd = Instantiate(SecondaryGun.GunPrefabs[Random.Range(0, SecondaryGun.GunPrefabs.Length)].gameObject, GunShotPlace);
-            secondGunRnd.transform.localEulerAngles = new Vector3(0, 0, 0);
+            secondGunRnd.transform.localEulerAngles = Vector3.zero;
             secondGunController = secondGunRnd.GetComponent<GunController>();
             secondGunController.gameObject.SetActive(false);
             secondGunController.ShootingSpeedRate = SecondaryGun.ShootRate;

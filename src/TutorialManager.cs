@@ -64,7 +64,7 @@ public class TutorialManager : MonoBehaviour
         UIHelper.Instance.LanguageSetFont(text,false);
         text.text = DatabaseManager.Instance.settings.language == DatabaseManager.Settings.Language.Persian ? currentSenario.messagePersian : currentSenario.messageEnglish;
         arrow.SetActive(currentSenario.showGuideArrow);
-        var scale = new Vector3(1f,1f,1f);
+        var scale = Vector3.one;
         if(!currentSenario.rightOrLeftArrow)scale.x = -1;
         if(currentSenario.upOrDownArrow)scale.y = -1;
         arrow.transform.localScale = scale;
