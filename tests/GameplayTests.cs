@@ -137,6 +137,17 @@ public class GameplayTests : SceneTest
     }
 
     [Fact]
+    public void AnEnemysShotFromTheSideShowsItsPointer()
+    {
+        Play();
+        Run("axis 1 0", "wait 0.5", "axis 0 0"); // the view turned right: Docks' enemies fire from its left
+        HUD.EnemyShootDirection.Pointer left = HUD.instance.enemyShootDirection.Left;
+        Assert.True(Until(() => left.Showing, 30));
+        Assert.InRange(left.root.localEulerAngles.z, 30, 70);
+        Assert.True(left.ImageHit.GetComponent<Animator>().GetBool("Restart") || left.ImageMiss.GetComponent<Animator>().GetBool("Restart"));
+    }
+
+    [Fact]
     public void TheCarInLighthouseShootsThePlayer()
     {
         setUp = () => Resources.Load<GameObject>("Levels/C1_L3").GetComponentInChildren<EnemyVehicleController>(true).MinMaxShootingTime = new Vector2(); // its AI level gives its bursts
